@@ -1,0 +1,53 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Popup comparing two skill previews side by side.
+/// </summary>
+public class UI_NewSkillUp : UIBase
+{
+    public Button backButton;
+
+    public SkillData preSkill;
+    public SkillData curSkill;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        backButton.onClick.AddListener(() => 
+        {
+            MonoSinglton<UIMgr>.Instance.CloseUI(Identity);
+        });
+    }
+
+    public void ShowSkillPreviews(SkillData skill1, SkillData skill2)
+    {
+        preSkill = skill1;
+        curSkill = skill2;
+
+        MonoSinglton<GameManager>.Instance.skillPreview_1.ShowSkill(preSkill);
+        MonoSinglton<GameManager>.Instance.skillPreview_1.SetActive(true);
+        MonoSinglton<GameManager>.Instance.skillPreview_2.ShowSkill(curSkill);
+        MonoSinglton<GameManager>.Instance.skillPreview_2.SetActive(true);
+    }
+
+    public override void OnView()
+    {
+        base.OnView();
+        MonoSinglton<GameManager>.Instance.PauseBattle();
+        // These fixed skills replace whatever ShowSkillPreviews set earlier, so it has to be
+        // called after OnView.
+        preSkill = MonoSinglton<GameConfigMgr>.Instance.FindSkillData("SkillA11");
+        curSkill = MonoSinglton<GameConfigMgr>.Instance.FindSkillData("SkillA13");
+    }
+
+    public override void OnDisview()
+    {
+        base.OnDisview();
+        MonoSinglton<GameManager>.Instance.skillPreview_2.SetActive(false);
+        // On close, the first preview is left showing the upgraded skill.
+        MonoSinglton<GameManager>.Instance.skillPreview_1.ShowSkill(curSkill);
+        MonoSinglton<GameManager>.Instance.skillPreview_1.SetActive(true);
+    }
+}

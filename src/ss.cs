@@ -1,0 +1,6 @@
+using UnityEngine;
+/// <summary>
+/// Internal class that declares no members and holds no state.
+/// </summary>
+internal class ss {
+}
