@@ -1,0 +1,51 @@
+// Stands in for the controls of UnityEngine.UI (Selectable, Button, ScrollRect).
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Selectable : UIBehaviour
+    {
+        internal bool m_Interactable = true;
+        internal Graphic m_TargetGraphic;
+
+        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+
+        public Image image
+        {
+            get
+            {
+                if (m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>();
+                return m_TargetGraphic as Image;
+            }
+            set { m_TargetGraphic = value; }
+        }
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+
+        internal ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick { get { return m_OnClick; } }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (interactable && isActiveAndEnabled) m_OnClick.Invoke();
+        }
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public class ScrollRect : UIBehaviour
+    {
+        internal RectTransform m_Content;
+        [NonSerialized] internal Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
+
+        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+        public Vector2 normalizedPosition { get { return m_NormalizedPosition; } set { m_NormalizedPosition = value; } }
+        public float horizontalNormalizedPosition { get { return m_NormalizedPosition.x; } set { m_NormalizedPosition.x = value; } }
+        public float verticalNormalizedPosition { get { return m_NormalizedPosition.y; } set { m_NormalizedPosition.y = value; } }
+    }
+}
