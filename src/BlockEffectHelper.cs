@@ -17,6 +17,7 @@ public class BlockEffectHelper : MonoSinglton<BlockEffectHelper>
         gameObject.SetActive(false);
     }
 
+    public void Show(Transform fellow) { Show(fellow, showTime); }
     /// <summary>
     /// Snaps to the target at once so the first frame does not show the effect at its old position.
     /// </summary>

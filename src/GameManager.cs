@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Umeng;
+using SortType = GameManager.AdditionSaveData.SortTypeEnum;
 
 
 /// <summary>
@@ -2126,7 +2127,7 @@ public class GameManager : MonoSinglton<GameManager>
         /// <summary>
         /// 连续作战模式
         /// </summary>
-        BlockingMode
+        BlockingMode, BigMonsterMode = ShowMode
     }
 
     //玩家存档数据
@@ -2495,6 +2496,7 @@ public class GameManager : MonoSinglton<GameManager>
         /// <summary>
         /// 排序类型
         /// </summary>
+        public enum SortTypeEnum { SortByEquip, SortByName }
         public SortType SortType;
         /// <summary>
         /// 玩家已点亮的经脉

@@ -303,7 +303,7 @@ public class SchoolManager : MonoSinglton<SchoolManager>
             // A temporary equipment instance is built only to look up the icon for this quality
             // level.
             PlayerEquipment equipment = new PlayerEquipment(equipidentity, equipLevel, 1);
-            EquipmentData.QualitySetting qualitySetting = equipment.equipmentData.FindQualityByLevel(equipLevel);
+            EquipmentData.QualitySetup qualitySetting = equipment.equipmentData.FindQualityByLevel(equipLevel);
             item_icon.sprite = qualitySetting.icon;
             itemName_txt.text = "";
             itemCount_txt.text = "x " + count;
@@ -407,7 +407,7 @@ public class SchoolManager : MonoSinglton<SchoolManager>
             string equipidentity = data.mission[missionIndex].equipIdentity;
             QualityLevel equipLevel = data.mission[missionIndex].equipLevel;
             PlayerEquipment equipment = new PlayerEquipment(equipidentity, equipLevel, 1);
-            EquipmentData.QualitySetting qualitySetting = equipment.equipmentData.FindQualityByLevel(equipLevel);
+            EquipmentData.QualitySetup qualitySetting = equipment.equipmentData.FindQualityByLevel(equipLevel);
             item_icon.sprite = qualitySetting.icon;
             itemName_txt.text = "";
             itemCount_txt.text = "x " + count;
@@ -746,7 +746,7 @@ public class SchoolManager : MonoSinglton<SchoolManager>
                 string equipidentity = data.mission[missionIndex].equipIdentity;
                 QualityLevel equipLevel = data.mission[missionIndex].equipLevel;
                 PlayerEquipment equipment = new PlayerEquipment(equipidentity, equipLevel, 1);
-                EquipmentData.QualitySetting qualitySetting = equipment.equipmentData.FindQualityByLevel(equipLevel);
+                EquipmentData.QualitySetup qualitySetting = equipment.equipmentData.FindQualityByLevel(equipLevel);
                 item_icon.sprite = qualitySetting.icon;
                 itemName_txt.text = "";
                 itemCount_txt.text = "x " + count;

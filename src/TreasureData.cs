@@ -11,6 +11,7 @@ public class TreasureData : ScriptableObject {
 		WATCHAD  = 0,
 		COSTGEM = 1,
 		WATCHTHENCOST = 2,
+		WATCHTHENINVITE = 3,
 	}
 
 	[Header("宝箱Id")]

@@ -118,7 +118,7 @@ public class UI_AdPop : UIBase
     {
         if (!GDTAD.couldShow())
         {
-            var tip = UI_Tips.ShowTips("", 200);
+            UI_Tips.ShowTips("", 200);
             return;
         }
 

@@ -69,7 +69,7 @@ public class UI_DailyMission : UIBase
                 // index 4 needs 100.
                 if (MonoSinglton<GameManager>.Instance.GetFixSaveDataPart1().dailyActiveCount >= 20 * (index + 1))
                 {
-                    if (MonoSinglton<GameConfigMgr>.Instance.activeRewardTable.activeRewards[index].rewardType == Result.RewardType.Coin)
+                    if (MonoSinglton<GameConfigMgr>.Instance.activeRewardTable.activeRewards[index].rewardType == ActiveRewardTable.ReawrdType.Coin)
                     {
                         MonoSinglton<GameManager>.Instance.ShowCoinAddEffect
                             (activeRewards[index].transform.position

@@ -113,7 +113,7 @@ public class UI_OpSkill : MonoBehaviour
         else
         {
             // Locked skills show level-one data with a tinted icon and cannot be clicked.
-            skillData = group.GetSkillData(index, level: 1);
+            skillData = group.GetSkillData(index, star: 1);
             iconImage.color = lockColor;
             skillButton.interactable = false;
         }

@@ -526,7 +526,7 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
         }
     }
 
-    public void PlayShowAnima(System.Action onEnd)
+    public void PlayShowAnima(System.Action onEnd = null)
     {
         RaycastImage.enabled = false;
         Icon.gameObject.SetActive(false);

@@ -1,0 +1,8 @@
+public enum ItemType
+{
+    Nothing = 0,
+    Skill,
+    Equip,
+    Gold,
+    Mat,
+}
