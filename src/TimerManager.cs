@@ -24,8 +24,10 @@ public class TimerManager : MonoSinglton<TimerManager>
 
     void Update()
     {
-        foreach (Timer timer in timers.ToArray())
+        // Latest first: of two timers due in the same frame, the one applied last runs first.
+        for (int i = timers.Count - 1; i >= 0; i--)
         {
+            Timer timer = timers[i];
             timer.restTime -= timer.ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
             if (timer.restTime > 0)
             {

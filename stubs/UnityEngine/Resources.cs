@@ -290,7 +290,8 @@ namespace UnityEngine
             if (t != typeof(GameObject) && !typeof(Transform).IsAssignableFrom(t))
             {
                 if (t.IsAbstract || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) return null;
-                for (var tr = c.transform; tr != null; tr = tr.m_Parent) if (tr.gameObject.GetComponent(t) != null) return null;
+                if (t.IsInstanceOfType(c)) return null;
+                for (var tr = c.transform.m_Parent; tr != null; tr = tr.m_Parent) if (tr.gameObject.GetComponent(t) != null) return null;
             }
             if (depth > 8) return null;
             var child = NewChild(name, c.transform);

@@ -1,0 +1,37 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+// Plays the game as a player does: the host as a process with its own data folder, typed commands, what it prints.
+public sealed class HostRun : IDisposable
+{
+    public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+    public HostRun() { Directory.CreateDirectory(DataDir); }
+
+    public string Play(params string[] commands)
+    {
+        var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+            WorkingDirectory = AppContext.BaseDirectory,
+        };
+        info.Environment["GAME_DATA_DIR"] = DataDir;
+        using (var p = Process.Start(info))
+        {
+            var err = p.StandardError.ReadToEndAsync();
+            var output = p.StandardOutput.ReadToEndAsync();
+            foreach (var c in commands) p.StandardInput.WriteLine(c);
+            p.StandardInput.WriteLine("quit");
+            p.StandardInput.Close();
+            if (!p.WaitForExit(300000)) { p.Kill(); throw new TimeoutException("host did not finish"); }
+            return output.Result + err.Result;
+        }
+    }
+
+    public string Save(string file) { return File.ReadAllText(Path.Combine(DataDir, file)); }
+
+    public void Dispose() { try { Directory.Delete(DataDir, true); } catch (IOException) { } }
+}
