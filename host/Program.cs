@@ -59,22 +59,31 @@ static class Program
     }
 
     // By object name, or by a path ending such as UI_Main(Clone)/PackButton; the last match is the one in front.
+    // NAME#N takes the N-th match from the top instead (rows of a list).
     static GameObject FindActive(string name, Func<GameObject, bool> filter)
     {
         GameObject found = null;
+        int hash = name.LastIndexOf('#'), nth;
+        if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash); else nth = 0;
         foreach (var go in AllActive())
-            if ((go.name == name || PathOf(go.transform).EndsWith("/" + name)) && filter(go)) found = go;
+            if ((go.name == name || PathOf(go.transform).EndsWith("/" + name)) && filter(go))
+            {
+                found = go;
+                if (nth > 0 && --nth == 0) break;
+            }
+        if (nth > 0) found = null;
         if (found == null) Console.WriteLine("? nothing active named " + name);
         return found;
     }
 
     static void Tap(string name)
     {
-        var go = FindActive(name, g => g.GetComponent<Button>() != null && g.GetComponent<Button>().isActiveAndEnabled);
+        var go = FindActive(name, g => g.GetComponent<Button>() != null ? g.GetComponent<Button>().isActiveAndEnabled : g.GetComponent<IPointerClickHandler>() != null);
         if (go == null) return;
         var button = go.GetComponent<Button>();
-        if (!button.interactable) { Console.WriteLine("? " + name + " is not interactable"); return; }
-        button.OnPointerClick(new PointerEventData(null));
+        if (button != null && !button.interactable) { Console.WriteLine("? " + name + " is not interactable"); return; }
+        try { (button ?? go.GetComponent<IPointerClickHandler>()).OnPointerClick(new PointerEventData(null)); }
+        catch (Exception e) { Debug.LogError(e); }
         EngineLoop.Step(Frame);
     }
 
@@ -89,7 +98,8 @@ static class Program
         EngineLoop.Step(Frame);
         foreach (var h in go.GetComponents<IDragHandler>()) h.OnDrag(data);
         EngineLoop.Step(Frame);
-        foreach (var h in go.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
+        try { foreach (var h in go.GetComponents<IEndDragHandler>()) h.OnEndDrag(data); }
+        catch (Exception e) { Debug.LogError(e); }
         EngineLoop.Step(Frame);
     }
 
@@ -111,7 +121,9 @@ static class Program
                 if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(" \"" + text.text.Replace("\n", " ") + "\"");
                 var button = go.GetComponent<Button>();
                 if (button != null && button.isActiveAndEnabled) sb.Append(button.interactable ? " [button]" : " [button, off]");
-                if (sb.Length > 0) Console.WriteLine("|   " + go.name + sb);
+                bool drag = go.GetComponent<IBeginDragHandler>() != null;
+                if (drag) sb.Append(" [drag]");
+                if (sb.Length > 0) Console.WriteLine("|   " + (drag ? PathOf(go.transform).Substring(PathOf(screen).Length + 1) : go.name) + sb);
             }
         }
     }

@@ -18,7 +18,7 @@ static class Scene
             {""name"":""skillPreview_1"",""components"":[""SkillPreview""],""children"":[{""name"":""previewChar""},{""name"":""previewCamera"",""components"":[""Camera"",""CameraFellow""]}]},
             {""name"":""skillPreview_2"",""components"":[""SkillPreview""],""children"":[{""name"":""previewChar""},{""name"":""previewCamera"",""components"":[""Camera"",""CameraFellow""]}]}]}",
         @"{""name"":""GDTObject"",""components"":[{""type"":""GDTObject"",""fields"":{""appid"":""local"",""sceneId"":""reward""}}]}",
-        @"{""name"":""Player"",""components"":[""CControler"",""CStatus"",""CEquipment"",""CAcupoint"",""CBuffer"",""Rigidbody""]}",
+        @"{""name"":""Player"",""components"":[{""type"":""CStatus"",""fields"":{""BaseHealth"":100}},""CControler"",""CEquipment"",""CAcupoint"",""CBuffer"",""Rigidbody""]}",
         @"{""name"":""EnemyTemp"",""active"":false,""components"":[""CControler"",""CStatus"",""CBuffer"",""Rigidbody""]}",
         @"{""name"":""BattleManager"",""components"":[{""type"":""BattleManager"",""fields"":{""playerCtl"":null,""enemyTemp"":null,""currentTargetEnemy"":null}}]}",
         @"{""name"":""BackgroundManager"",""components"":[""BackgroundManager""],""children"":[{""name"":""Backgrounds"",""children"":[

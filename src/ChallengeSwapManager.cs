@@ -239,18 +239,16 @@ public class ChallengeSwapManager : Singlton<ChallengeSwapManager>
             float currentValue = 0;
             QualityLevel qualityLevel = QualityLevel.White;
 
-            // The chosen quality is the first entry reached once the running sum of earlier rates
-            // is at least the roll. With the sum starting at 0, only a roll of exactly 0 takes the
-            // first entry, and White remains when the roll exceeds the sum of every entry except
-            // the last.
+            // The chosen quality is the first entry whose running sum of rates, its own included,
+            // is at least the roll.
             foreach (var blueprintDropInfo in blueprintDrop.dropInfos)
             {
+                currentValue += blueprintDropInfo.DropRate;
                 if (randomValue <= currentValue)
                 {
                     qualityLevel = blueprintDropInfo.qualityLevel;
                     break;
                 }
-                currentValue += blueprintDropInfo.DropRate;
             }
             swapResult.qualityLevel = qualityLevel;
 

@@ -770,9 +770,8 @@ public class GameManager : MonoSinglton<GameManager>
         int currentDayOfYear = MonoSinglton<GameManager>.Instance.GetPlayerData().dayOfYear;
         int openDayOfYear = MonoSinglton<GameManager>.Instance.GetFixSaveDataPart1().blockOpenDayOfYear;
         // The day index depends on dayOfYear only, so dayDelta can go negative when the year
-        // turns. In C#, % keeps the sign of the dividend, so a negative delta would index the list
-        // with a negative number.
-        int dayDelta = currentDayOfYear - openDayOfYear;
+        // turns; Abs keeps the index non-negative, as the preview does.
+        int dayDelta = Math.Abs(currentDayOfYear - openDayOfYear);
         // The spawn list cycles by days since the mode opened. For example, with 3 entries, day 5
         // after opening picks entry 5 % 3 = 2.
         string spawnUid = MonoSinglton<GameConfigMgr>.Instance.gameConfig.BlockingModeSpawnList[dayDelta % count];
@@ -1223,6 +1222,7 @@ public class GameManager : MonoSinglton<GameManager>
         CheckIsHaveEnemyDieEffect();
 
         CheckRandomMoney();
+        CheckRandomLvUp();
 
         Android_UpdateOfflineTime(delta);
     }
@@ -2031,8 +2031,7 @@ public class GameManager : MonoSinglton<GameManager>
     /// </summary>
     public void CheckRandomLvUp()
     {
-        // Same two-phase cycle as the random money event, with its own config values. It is not
-        // called from Update here, so a caller has to drive it.
+        // Same two-phase cycle as the random money event, with its own config values.
         if (playerSaveData.maxPassedSceneLevel < MonoSinglton<GameConfigMgr>.Instance.gameConfig.RandomLvUpOpenLevel)
         {
             return;

@@ -215,7 +215,7 @@ public class UI_ChallengeMode : UIBase
         // Reports map index, stage index and the result to analytics for both wins and losses.
         Tea.onEvent("challage_finish", new Dictionary<string, object>()
         {
-            { "stage_level",  MonoSinglton<UIMgr>.Instance.FindUI<UI_ChallengeManager>("").CurMapIndex },
+            { "stage_level",  MonoSinglton<UIMgr>.Instance.FindUI<UI_ChallengeManager>("UI_ChallengeManager").CurMapIndex },
             { "challage_level",  _challenge.challengeIndex },
             { "challage_result",  win }
 

@@ -321,7 +321,7 @@ public class UI_EquipDetail : UIBase
                     matCount += qualitySetup.upNeedMat;  //加当前需求材料
                     for (int j = 1; j <= _equipment.equipmentLevel; j++) //加当前强化等级回收的材料
                     {
-                        EquipmentData.LevelSetUp levelSetup = qualitySetup.levelSetUps[i];
+                        EquipmentData.LevelSetUp levelSetup = qualitySetup.levelSetUps[j - 1];
                         matCount += levelSetup.needIronMat;
                     }
                 }

@@ -112,9 +112,9 @@ public class UI_OpenAcupointGuide : UIBase
     void onSkip()
     {
         MonoSinglton<GameManager>.Instance.FasterGainAcuPower();
-        // Opens UI_Acupoints with this overlay's Identity after the speed-up. The return value is
-        // not kept; ui_Acupoints still refers to the panel opened in onEnterAcu.
-        MonoSinglton<UIMgr>.Instance.OpenUI<UI_Acupoints>(Identity);
+        // Refreshes UI_Acupoints after the speed-up. The return value is not kept; ui_Acupoints
+        // still refers to the panel opened in onEnterAcu.
+        MonoSinglton<UIMgr>.Instance.OpenUI<UI_Acupoints>("UI_Acupoints");
         Thumb.gameObject.SetActive(false);
         skipButton.gameObject.SetActive(false);
         HideHint();

@@ -49,7 +49,6 @@ public class UI_SchoolMain : UIBase
         base.OnView();
         MonoSinglton<GameManager>.Instance.PauseBattle();
         RefreshSchoolPanel();
-        RefreshDisciplePanel();
         RefreshMissionPanel();
     }
 
@@ -86,10 +85,14 @@ public class UI_SchoolMain : UIBase
         return string.Format("可刷新（今日剩余{0}次）", restCount);
     }
 
+    /// <summary>
+    /// The header and the disciple rows: fame gates recruiting, and a claimed mission frees its disciples.
+    /// </summary>
     public void RefreshSchoolPanel()
     {
         totalExpText.text = string.Format("声望：{0}", MonoSinglton<GameManager>.Instance.GetAdditionData().schoolData.totalExp);
         refreshTimeText.text = GetRefreshText();
+        RefreshDisciplePanel();
     }
 
     /// <summary>

@@ -192,7 +192,7 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
                     if (buyData != null)
                     {
                         double money = (0.5 * buyData.BuyCost) * System.Math.Pow(2, Level - playerBuyLv);
-                        MonoSinglton<GameManager>.Instance.GainMoney((0.5 * buyData.BuyCost));
+                        MonoSinglton<GameManager>.Instance.GainMoney(money);
                         Debug.Log("回收金钱 = " + money);
                     }
                     FlyTo((currentOverlayObj.transform.position), () =>

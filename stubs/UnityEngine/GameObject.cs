@@ -115,8 +115,10 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
+            // As the game's engine does: the object itself always, below it only what is active.
             var list = new List<T>();
-            if (includeInactive || activeInHierarchy) Collect(m_Transform, includeInactive, list);
+            foreach (var c in m_Components) if (c is T x && !c.m_Destroyed) list.Add(x);
+            foreach (var child in m_Transform.m_Children) Collect(child, includeInactive, list);
             return list.ToArray();
         }
         static void Collect<T>(Transform t, bool includeInactive, List<T> list)

@@ -108,6 +108,7 @@ namespace UnityEngine
             public readonly HashSet<(Component, string)> given = new HashSet<(Component, string)>();
             public readonly HashSet<Component> done = new HashSet<Component>();
             public readonly List<(Component, JsonData)> clicks = new List<(Component, JsonData)>();
+            public readonly List<(Component, string, string)> paths = new List<(Component, string, string)>();
             public string where;
         }
 
@@ -141,6 +142,13 @@ namespace UnityEngine
                 Lifecycle.Added(root.transform);
                 var scope = new Scope { where = where };
                 Fill(root, j, rect, scope);
+                foreach (var (c, key, path) in scope.paths)
+                {
+                    var f = Array.Find(Serial.Fields(c.GetType()), x => x.Name == key);
+                    var found = root.transform.Find(path);
+                    if (f == null || found == null || Pick(found.gameObject, f.FieldType) == null) Debug.LogWarning(where + ": no " + key + " at /" + path);
+                    else f.SetValue(c, Pick(found.gameObject, f.FieldType));
+                }
                 foreach (var (button, calls) in scope.clicks) Wire(button, calls, where);
                 Bind(root, scope);
                 return root;
@@ -174,7 +182,11 @@ namespace UnityEngine
                 if (entry.ContainsKey("fields"))
                 {
                     Serial.Populate(c, entry["fields"], where);
-                    foreach (var key in entry["fields"].Keys) scope.given.Add((c, key));
+                    foreach (var key in entry["fields"].Keys)
+                    {
+                        scope.given.Add((c, key));
+                        if (entry["fields"][key] != null && entry["fields"][key].IsString && ((string)entry["fields"][key]).StartsWith("/")) scope.paths.Add((c, key, ((string)entry["fields"][key]).Substring(1)));
+                    }
                 }
                 if (entry.ContainsKey("onClick")) scope.clicks.Add((c, entry["onClick"]));
             }
@@ -268,15 +280,20 @@ namespace UnityEngine
             return go.GetComponent(t);
         }
 
-        // Breadth-first from start over children and parent links, not above root.
+        // Breadth-first from start over children and parent links, not above root; a name differing only in case when none matches exactly.
         static GameObject Nearest(GameObject start, GameObject root, string name, Type t)
+        {
+            return Nearest(start, root, name, t, StringComparison.Ordinal) ?? Nearest(start, root, name, t, StringComparison.OrdinalIgnoreCase);
+        }
+
+        static GameObject Nearest(GameObject start, GameObject root, string name, Type t, StringComparison cmp)
         {
             var seen = new HashSet<Transform> { start.transform };
             var queue = new Queue<Transform>(seen);
             while (queue.Count > 0)
             {
                 var tr = queue.Dequeue();
-                if (tr.gameObject.name == name && (t == null || Pick(tr.gameObject, t) != null)) return tr.gameObject;
+                if (string.Equals(tr.gameObject.name, name, cmp) && (t == null || Pick(tr.gameObject, t) != null)) return tr.gameObject;
                 foreach (var child in tr.m_Children) if (seen.Add(child)) queue.Enqueue(child);
                 if (tr != root.transform && tr.m_Parent != null && seen.Add(tr.m_Parent)) queue.Enqueue(tr.m_Parent);
             }

@@ -106,6 +106,7 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(t))
             {
                 if (!j.IsString) throw new FormatException("a Resources path (string) is expected for a " + t.Name);
+                if (((string)j).StartsWith("/") && IsSceneRef(t)) return current;
                 var o = Resources.Load((string)j, t);
                 if (o == null) Debug.LogWarning(where + ": no " + t.Name + " at Resources path '" + (string)j + "'");
                 return o;

@@ -12,7 +12,7 @@ public class DataSetTests
         var stdout = Console.Out;
         Console.SetOut(log);
         GameConfigMgr mgr;
-        try { mgr = new GameObject("GameConfigMgr").AddComponent<GameConfigMgr>(); }
+        try { mgr = MonoSinglton<GameConfigMgr>.Instance; }
         finally { Console.SetOut(stdout); }
         Assert.DoesNotContain("[Error]", log.ToString());
         Assert.DoesNotContain("[Warning]", log.ToString());
@@ -45,7 +45,5 @@ public class DataSetTests
         foreach (DailyMissionType type in Enum.GetValues(typeof(DailyMissionType)))
             Assert.True(mgr.dailyMissionTable.dailyMissionConfigs.ContainsKey(type));
         Assert.Equal(5, mgr.activeRewardTable.activeRewards.Count);
-        UnityEngine.Object.Destroy(mgr.gameObject);
-        EngineLoop.Step(0.02f);
     }
 }

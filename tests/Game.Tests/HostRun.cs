@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 
@@ -6,6 +7,10 @@ using System.IO;
 public sealed class HostRun : IDisposable
 {
     public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+    // More environment for the host process. The time request goes to a closed local port, never out, unless a test
+    // points http_proxy at a local time server.
+    public readonly Dictionary<string, string> Env = new Dictionary<string, string> { { "http_proxy", "http://127.0.0.1:9" } };
 
     public HostRun() { Directory.CreateDirectory(DataDir); }
 
@@ -19,6 +24,7 @@ public sealed class HostRun : IDisposable
             WorkingDirectory = AppContext.BaseDirectory,
         };
         info.Environment["GAME_DATA_DIR"] = DataDir;
+        foreach (var kv in Env) info.Environment[kv.Key] = kv.Value;
         using (var p = Process.Start(info))
         {
             var err = p.StandardError.ReadToEndAsync();

@@ -38,12 +38,38 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public class ScrollRect : UIBehaviour
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         internal RectTransform m_Content;
         [NonSerialized] internal Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
 
-        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+        // Unset, it is the first child of Viewport, as the editor's Scroll View wires it.
+        public RectTransform content
+        {
+            get
+            {
+                var viewport = transform.Find("Viewport");
+                if (m_Content == null && viewport != null && viewport.childCount > 0) m_Content = viewport.GetChild(0) as RectTransform;
+                return m_Content;
+            }
+            set { m_Content = value; }
+        }
+
+        public virtual void OnBeginDrag(PointerEventData eventData) { }
+
+        // The content follows the pointer: the child of content dragged onto comes to the viewport's left edge (children laid side by side).
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            var target = eventData.pointerCurrentRaycast.gameObject;
+            var page = target == null ? null : target.transform;
+            while (page != null && page.parent != content) page = page.parent;
+            if (page == null) return;
+            float x = 0;
+            for (int i = 0; i < page.GetSiblingIndex(); i++) x += ((RectTransform)content.GetChild(i)).sizeDelta.x;
+            content.anchoredPosition = new Vector2(-x, content.anchoredPosition.y);
+        }
+
+        public virtual void OnEndDrag(PointerEventData eventData) { }
         public Vector2 normalizedPosition { get { return m_NormalizedPosition; } set { m_NormalizedPosition = value; } }
         public float horizontalNormalizedPosition { get { return m_NormalizedPosition.x; } set { m_NormalizedPosition.x = value; } }
         public float verticalNormalizedPosition { get { return m_NormalizedPosition.y; } set { m_NormalizedPosition.y = value; } }
