@@ -530,6 +530,8 @@ public class UI_Main : UIBase
             {
                 BlockMaskPanel.gameObject.SetActive(MonoSinglton<GameManager>.Instance.gameMode == GameManager.GameMode.SceneLevelMode && MonoSinglton<GameManager>.Instance.GetDoubleAttackRestTime() > 0 && !(MonoSinglton<GameManager>.Instance.GetPlayerData().maxPassedSceneLevel < MonoSinglton<GameConfigMgr>.Instance.gameConfig.BlockingFunctionUnlockLevel));
                 BlockButton.gameObject.SetActive(MonoSinglton<GameManager>.Instance.GetPlayerData().maxPassedSceneLevel >= MonoSinglton<GameConfigMgr>.Instance.gameConfig.BlockingFunctionUnlockLevel && MonoSinglton<GameManager>.Instance.GetDoubleAttackRestTime() > 0);
+                if (BlockButton.gameObject.activeSelf)
+                    MonoSinglton<GuideManager>.Instance.StartConditionGuide(GuideManager.ConditionGuideState.BlockingGuide);
             }
         }
         else

@@ -62,19 +62,21 @@ public class BlockingModeTests
     }
 
     [Fact]
-    public void InABossFightWithDoubleAttackTheMainScreenParryBlocksAHitAndItsGuideShowsOnce()
+    public void InABossFightWithDoubleAttackTheMainScreenParryBlocksAHitAndItsGuidesShowOnce()
     {
         using (var run = SavedPlayer.Start("currentSceneLevel=45", "maxPassedSceneLevel=45", "equipSkills=[\"A,14\",\"A,14\",\"A,14\",\"A,14\",\"A,14\"]",
             "lastDoubleAttackTime=\"" + DateTime.Now.ToBinary() + "\"", "cacheDoubleAttackDuration=3600",
             "a.conditionGuideState=[\"OpenEquipmentGuide\",\"OpenBlueprintGuide\",\"OpenAcupointGuide\",\"OpenChallengeGuide\",\"OpenSchoolGuide\",\"BossButtonGuide\"]"))
         {
-            var cmds = new List<string> { "wait 3", "look" };
+            var cmds = new List<string> { "wait 3", "look", "tap BlockButton(Clone)" };
             cmds.AddRange(Enumerable.Repeat(new[] { "tap BlockButton", "wait 0.2" }, 60).SelectMany(c => c));
             string output = run.Play(cmds.ToArray());
             Assert.DoesNotContain("Exception", output);
-            Assert.Contains("BlockButton [button]", output.Split("> look")[1]);
+            Assert.Contains("| UI_BlockingGuide(Clone)", output.Split("> look")[1]);
             Assert.Contains("连续格挡", output);
-            Assert.Contains("BlockingSucceedGuide", SavedPlayer.Read(run, "additionData.json")["conditionGuideState"].ToJson());
+            string guides = SavedPlayer.Read(run, "additionData.json")["conditionGuideState"].ToJson();
+            Assert.Contains("\"BlockingGuide\"", guides);
+            Assert.Contains("BlockingSucceedGuide", guides);
         }
     }
 }

@@ -75,7 +75,7 @@ public class CoreLoopTests
         using (var run = SavedPlayer.Start("currentSceneLevel=2", "maxPassedSceneLevel=21", StorageGridTests.GroupsAB,
             "equipSkills=[\"A,6\",\"Null\",\"Null\",\"Null\",\"Null\"]"))
         {
-            string output = run.Play(Enumerable.Repeat(new[] { "wait 10", "tap LvBoxButon", "tap getButton" }, 24).SelectMany(c => c).ToArray());
+            string output = run.Play(Enumerable.Repeat(new[] { "wait 10", "tap LvBoxButon", "tap getButton" }, 40).SelectMany(c => c).ToArray());
             Assert.Contains("[ThinkingAnalytics] Track randomlvup_appear", output);
             Assert.Contains("position=random_lvup", output);
             Assert.Equal("A,6", (string)SavedPlayer.Read(run, "playerData.json")["equipSkills"][0]);
