@@ -19,7 +19,7 @@ static class Scene
             {""name"":""skillPreview_2"",""components"":[""SkillPreview""],""children"":[{""name"":""previewChar""},{""name"":""previewCamera"",""components"":[""Camera"",""CameraFellow""]}]}]}",
         @"{""name"":""GDTObject"",""components"":[{""type"":""GDTObject"",""fields"":{""appid"":""local"",""sceneId"":""reward""}}]}",
         @"{""name"":""Player"",""components"":[{""type"":""CStatus"",""fields"":{""BaseHealth"":100}},""CControler"",""CEquipment"",""CAcupoint"",""CBuffer"",""Rigidbody""]}",
-        @"{""name"":""EnemyTemp"",""active"":false,""components"":[""CControler"",""CStatus"",""CBuffer"",""Rigidbody""]}",
+        @"{""name"":""EnemyTemp"",""active"":false,""components"":[""CStatus"",""CControler"",""CBuffer"",""Rigidbody""]}",
         @"{""name"":""BattleManager"",""components"":[{""type"":""BattleManager"",""fields"":{""playerCtl"":null,""enemyTemp"":null,""currentTargetEnemy"":null}}]}",
         @"{""name"":""BackgroundManager"",""components"":[""BackgroundManager""],""children"":[{""name"":""Backgrounds"",""children"":[
             {""name"":""Background1"",""tag"":""Background"",""components"":[{""type"":""BackGround"",""fields"":{""CameraFellow"":null}},""SpriteRenderer""]}]}]}",
