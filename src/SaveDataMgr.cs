@@ -10,7 +10,6 @@ public class SaveDataMgr : Singlton<SaveDataMgr>
 {
     public void SavePlayerData<T>(T data) where T : SaveJsonData
     {
-        Directory.CreateDirectory(Application.persistentDataPath);
         File.WriteAllText(Path.Combine(Application.persistentDataPath, data.GetFileName), JsonMapper.ToJson(data));
     }
 

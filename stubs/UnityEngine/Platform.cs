@@ -1,6 +1,6 @@
 // Stand-in for Unity's platform services: console log, fixed portrait screen, application data folder, PlayerPrefs file, no keyboard.
 using System;
-using System.Collections.Generic;
+using System.Collections;
 using System.IO;
 using LitJson;
 
@@ -59,38 +59,34 @@ namespace UnityEngine
     {
         static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
 
-        static Dictionary<string, JsonData> Read()
+        static JsonData Read()
         {
-            Dictionary<string, JsonData> prefs = new Dictionary<string, JsonData>();
-            if (!File.Exists(FilePath)) return prefs;
-            JsonData root = JsonMapper.ToObject(File.ReadAllText(FilePath));
-            if (root.IsObject)
-                foreach (string key in root.Keys) prefs[key] = root[key];
+            JsonData prefs = File.Exists(FilePath) ? JsonMapper.ToObject(File.ReadAllText(FilePath)) : new JsonData();
+            prefs.SetJsonType(JsonType.Object);
             return prefs;
         }
 
-        static void Write(Dictionary<string, JsonData> prefs)
+        public static int GetInt(string key, int defaultValue)
         {
-            JsonData root = new JsonData();
-            root.SetJsonType(JsonType.Object);
-            foreach (KeyValuePair<string, JsonData> pref in prefs) root[pref.Key] = pref.Value;
-            File.WriteAllText(FilePath, root.ToJson());
+            JsonData prefs = Read();
+            return prefs.ContainsKey(key) && prefs[key].IsInt ? (int)prefs[key] : defaultValue;
         }
-
-        public static int GetInt(string key, int defaultValue) =>
-            Read().TryGetValue(key, out JsonData value) && value.IsInt ? (int)value : defaultValue;
 
         public static void SetInt(string key, int value)
         {
-            Dictionary<string, JsonData> prefs = Read();
-            prefs[key] = new JsonData(value);
-            Write(prefs);
+            JsonData prefs = Read();
+            prefs[key] = value;
+            File.WriteAllText(FilePath, prefs.ToJson());
         }
 
         public static void DeleteKey(string key)
         {
-            Dictionary<string, JsonData> prefs = Read();
-            if (prefs.Remove(key)) Write(prefs);
+            JsonData prefs = Read();
+            if (prefs.ContainsKey(key))
+            {
+                ((IDictionary)prefs).Remove(key);
+                File.WriteAllText(FilePath, prefs.ToJson());
+            }
         }
     }
 

@@ -284,7 +284,6 @@ namespace UnityEngine
             t.localScale = s.localScale;
             if (s is RectTransform sr && t is RectTransform tr)
             {
-                tr.anchoredPosition3D = sr.anchoredPosition3D;
                 tr.sizeDelta = sr.sizeDelta;
                 tr.anchorMin = sr.anchorMin;
                 tr.anchorMax = sr.anchorMax;
