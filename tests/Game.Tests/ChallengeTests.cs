@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -10,21 +11,12 @@ public class ChallengeTests
     // A returning player at a level past the challenge unlock, all twelve skills at one star, with this challenge progress.
     static HostRun Returning(int level, string results, bool guideSeen = true)
     {
-        var run = new HostRun();
         string group = "{\"groupType\":%,\"groupIndex\":0,\"skillStarLevel\":[1,1,1,1],\"skillStarMats\":[0,0,0,0]}";
-        File.WriteAllText(Path.Combine(run.DataDir, "playerData.json"), "{\"opLoaded\":1,\"curGuideState\":5,\"currentSceneLevel\":" + level
-            + ",\"maxPassedSceneLevel\":" + level + ",\"buyLevel\":10,\"saveMoney\":\"100000\",\"saveCoin\":\"0\",\"shortageLevel\":5,\"equipSkills\":[\"A,10\",\"A,9\",\"Null\",\"Null\",\"Null\"],\"playerSkills\":["
-            + string.Join(",", Enumerable.Repeat("\"Null\"", 10)) + "],\"playerSkillGroups\":[" + string.Join(",", new[] { "0", "1", "2" }.Select(t => group.Replace("%", t))) + "]}");
-        run.Play();
-        string addition = run.Save("additionData.json").Replace("\"challengeResult\":[]", "\"challengeResult\":[" + results + "]")
-            .Replace("\"conditionGuideState\":[]", "\"conditionGuideState\":[" + Done + (guideSeen ? ",\"OpenChallengeGuide\"" : "") + "]");
-        File.WriteAllText(Path.Combine(run.DataDir, "additionData.json"), addition);
-        return run;
-    }
-
-    static string[] Looks(string output)
-    {
-        return output.Split("> look").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
+        var keys = new List<string> { "currentSceneLevel=" + level, "maxPassedSceneLevel=" + level, "buyLevel=10", "saveMoney=\"100000\"",
+            "equipSkills=[\"A,10\",\"A,9\",\"Null\",\"Null\",\"Null\"]",
+            "playerSkillGroups=[" + string.Join(",", new[] { "0", "1", "2" }.Select(t => group.Replace("%", t))) + "]", "a.challengeResult=[" + results + "]" };
+        if (!guideSeen) keys.Add("a.conditionGuideState=[" + Done + "]");
+        return SavedPlayer.Start(keys.ToArray());
     }
 
     static string Screen(string look, string name)
@@ -42,7 +34,7 @@ public class ChallengeTests
                 "drag SkillA11 UI_ChallengeMode(Clone)/equipSkillGroup/0", "drag SkillB11 UI_ChallengeMode(Clone)/equipSkillGroup/1", "look",
                 "tap BtnBattle", "wait 60", "look", "tap UI_ChallengeWin(Clone)/getButton", "wait 2", "look");
             Assert.DoesNotContain("Exception", output);
-            var looks = Looks(output);
+            var looks = HostRun.Looks(output);
             Assert.Contains("Text \"小心敌人的连击\"\n|   CloseButton [button]", looks[0]);
             looks = looks.Skip(1).ToArray();
             string mode = Screen(looks[0], "UI_ChallengeMode");
@@ -62,7 +54,7 @@ public class ChallengeTests
         {
             string output = run.Play("wait 3", "tap ChallengeButton", "wait 1", "tap challengeButton", "wait 1",
                 "drag SkillA11 UI_ChallengeMode(Clone)/equipSkillGroup/0", "tap BtnBattle", "wait 90", "look", "tap UI_ChallengeLose(Clone)/BackButton", "wait 1", "look");
-            var looks = Looks(output);
+            var looks = HostRun.Looks(output);
             Assert.Contains("Title \"挑战失败\"", Screen(looks[0], "UI_ChallengeLose"));
             Assert.Equal("", Screen(looks[1], "UI_ChallengeLose") + Screen(looks[1], "UI_ChallengeMode"));
             Assert.Contains("| UI_ChallengeManager(Clone)", looks[1]);
@@ -79,7 +71,7 @@ public class ChallengeTests
         {
             string output = run.Play("wait 3", "tap ChallengeButton", "wait 1", "tap Box", "look", "tap UI_Reward(Clone)/getButton", "wait 2",
                 "tap UI_ChallengeManager(Clone)/BackButton", "wait 5", "tap ChallengeButton", "wait 1", "tap Time4h", "tap SwapButton", "look");
-            var looks = Looks(output);
+            var looks = HostRun.Looks(output);
             Assert.Contains("descText \"元宝、铁块和精良图纸\"\n|   Num \"x50\"\n|   Num \"x30\"\n|   Num \"x1\"", Screen(looks[0], "UI_Reward"));
             Assert.Contains("swapRestTimeText \"04:00:00\"", looks[1]);
             string save = run.Save("additionData.json");
@@ -95,7 +87,7 @@ public class ChallengeTests
             output = run.Play("wait 3", "tap ChallengeButton", "wait 1", "tap GetButton", "tap doubleButton", "wait 1",
                 "look", "tap SwapPop/getButton", "wait 1", "look");
             Assert.DoesNotContain("Exception", output);
-            looks = Looks(output);
+            looks = HostRun.Looks(output);
             Assert.Contains("doubleButton [button]", looks[0]);
             Assert.Equal("", Screen(looks[0], "UI_SwapResult"));
             Assert.Contains("IronNum \"40\"", Screen(looks[1], "UI_SwapResult"));
@@ -113,7 +105,7 @@ public class ChallengeTests
             string output = run.Play("wait 3", "look", "tap ChallengeButton(Clone)", "wait 3", "tap challengeButton(Clone)", "wait 3",
                 "tap SkillA11(Clone)", "wait 1", "look", "drag SkillA11 UI_ChallengeMode(Clone)/equipSkillGroup/0", "wait 1", "look");
             Assert.DoesNotContain("Exception", output);
-            var looks = Looks(output);
+            var looks = HostRun.Looks(output);
             Assert.Contains("hintText \"挑战模式已开启\"", Screen(looks[0], "UI_OpenChallengeGuide"));
             Assert.Contains("skillName \"长拳\"", Screen(looks[1], "UI_ChallengeMode"));
             Assert.Contains("hintText \"战斗前你可以配置武功", Screen(looks[1], "UI_OpenChallengeGuide"));
@@ -128,7 +120,7 @@ public class ChallengeTests
         foreach (var (level, results, map, stage) in new[] { (25, "6,0", "少林寺", -1), (45, "6,0", "武当山", 0), (45, "6,2", "武当山", 2), (45, "3,0", "少林寺", 3) })
             using (var run = Returning(level, results))
             {
-                string manager = Screen(Looks(run.Play("wait 3", "tap ChallengeButton", "wait 1", "look"))[0], "UI_ChallengeManager");
+                string manager = Screen(HostRun.Looks(run.Play("wait 3", "tap ChallengeButton", "wait 1", "look"))[0], "UI_ChallengeManager");
                 Assert.Contains("ChallengeName \"" + map + "\"", manager);
                 for (int i = 1; i <= 5; i++)
                     Assert.Equal(i - 1 == stage, manager.Contains("Stage" + i + " [button]\n|   Num \"" + i + "\"\n|   PointTips"));

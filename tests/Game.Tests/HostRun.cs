@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 
 // Plays the game as a player does: the host as a process with its own data folder, typed commands, what it prints.
 public sealed class HostRun : IDisposable
@@ -38,6 +39,12 @@ public sealed class HostRun : IDisposable
     }
 
     public string Save(string file) { return File.ReadAllText(Path.Combine(DataDir, file)); }
+
+    // What each `look` of a played run printed, up to the next command.
+    public static string[] Looks(string output)
+    {
+        return output.Split("> look").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
+    }
 
     public void Dispose() { try { Directory.Delete(DataDir, true); } catch (IOException) { } }
 }

@@ -6,11 +6,6 @@ public class ShopTests
 {
     const string Cards = "equipSkills=[\"A,3\",\"A,3\",\"A,2\",\"A,2\",\"A,1\"]";
 
-    static string[] Looks(string output)
-    {
-        return output.Split("> look").Select(s => s.Split("\n> ")[0]).ToArray();
-    }
-
     static HostRun Returning(int level, params string[] keys)
     {
         return SavedPlayer.Start(keys.Concat(new[] { "currentSceneLevel=" + level, "maxPassedSceneLevel=" + level, Cards }).ToArray());
@@ -29,12 +24,12 @@ public class ShopTests
             string output = run.Play("wait 1", "tap ShopButton", "look", "tap Box3/btnBuy", "wait 1", "look", "tap UI_Reward(Clone)/getButton",
                 "tap Box3/btnBuy", "tap UI_Reward(Clone)/getButton", "tap Box3/btnBuy", "wait 0.5", "look", "tap Free0/getButton");
             Assert.DoesNotContain("Exception", output);
-            var looks = Looks(output);
-            Assert.Equal(4, looks[1].Split("nameText").Length - 1);
-            Assert.Contains("| UI_Reward(Clone)", looks[2]);
-            Assert.Contains("CoinNum \"70\"", looks[2]);
-            Assert.Contains("CoinHint \"元宝不足\"", looks[3]);
-            Assert.Contains("CoinNum \"20\"", looks[3]);
+            var looks = HostRun.Looks(output);
+            Assert.Equal(4, looks[0].Split("nameText").Length - 1);
+            Assert.Contains("| UI_Reward(Clone)", looks[1]);
+            Assert.Contains("CoinNum \"70\"", looks[1]);
+            Assert.Contains("CoinHint \"元宝不足\"", looks[2]);
+            Assert.Contains("CoinNum \"20\"", looks[2]);
 
             var player = SavedPlayer.Read(run, "playerData.json");
             var addition = SavedPlayer.Read(run, "additionData.json");
@@ -53,7 +48,7 @@ public class ShopTests
     {
         using (var run = Returning(level))
         {
-            string shop = Looks(run.Play("wait 1", "tap ShopButton", "look"))[1];
+            string shop = HostRun.Looks(run.Play("wait 1", "tap ShopButton", "look"))[0];
             Assert.Contains("| UI_Treasure(Clone)", shop);
             Assert.Equal(items, shop.Split("nameText").Length - 1);
         }
@@ -66,7 +61,7 @@ public class ShopTests
     {
         using (var run = Returning(20, "BoxAdCount=[5,2,0,0]", "ADIntervalTime=[\"0\"," + SecondsAgo(lastAdSecondsAgo) + ",\"0\",\"0\"]"))
         {
-            string shop = Looks(run.Play("wait 1", "tap ShopButton", "look"))[1];
+            string shop = HostRun.Looks(run.Play("wait 1", "tap ShopButton", "look"))[0];
             string box0 = shop.Split("title \"免费元宝\"")[1].Split("title")[0], box1 = shop.Split("title \"免费宝箱\"")[1].Split("title")[0];
             Assert.Contains("btnBuy [button, off]", box0);
             Assert.Contains("已售罄", box0);
@@ -86,7 +81,7 @@ public class ShopTests
         using (var run = Returning(level, "lastOfflineTime=" + SecondsAgo(secondsAway)))
         {
             string output = run.Play("wait 1", "look", "tap UI_OffLine(Clone)/getButton", "wait 3");
-            string look = Looks(output)[1];
+            string look = HostRun.Looks(output)[0];
             if (money == 0)
             {
                 Assert.DoesNotContain("UI_OffLine", look);
@@ -109,7 +104,7 @@ public class ShopTests
         {
             string before = (string)SavedPlayer.Read(run, "playerData.json")[key];
             string output = run.Play("wait 1", "tap " + button, "tap btnAd", "wait 3", "look");
-            string look = Looks(output)[1];
+            string look = HostRun.Looks(output)[0];
             Assert.Contains("title \"" + title + "\"", look);
             Assert.Contains("btnAd [button, off]", look);
             Assert.DoesNotContain("UI_Story", look);
@@ -125,7 +120,7 @@ public class ShopTests
         using (var run = Returning(19, "curGuideState=4"))
         {
             string output = run.Play("wait 1", "tap UI_Guide12(Clone)/DoubleAttackButton(Clone)", "wait 1", "look");
-            Assert.Contains("DoubleAttackText \"01:00:00\"", Looks(output)[1]);
+            Assert.Contains("DoubleAttackText \"01:00:00\"", HostRun.Looks(output)[0]);
             Assert.Equal(5, (int)SavedPlayer.Read(run, "playerData.json")["curGuideState"]);
         }
     }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -10,23 +9,11 @@ public class SkillBookTests
         return "{\"groupType\":" + type + ",\"groupIndex\":0,\"skillStarLevel\":[" + stars + "],\"skillStarMats\":[" + mats + "]}";
     }
 
-    // A returning player's save at a level, past the numbered guides and the condition guides of the levels behind.
+    // A returning player's save at a level, past the guides.
     static HostRun Returning(int level, string cards, string groups)
     {
-        var run = new HostRun();
-        File.WriteAllText(Path.Combine(run.DataDir, "playerData.json"), "{\"opLoaded\":1,\"curGuideState\":5,\"currentSceneLevel\":" + level
-            + ",\"maxPassedSceneLevel\":" + (level - 1) + ",\"saveMoney\":\"500\",\"saveCoin\":\"0\",\"shortageLevel\":5,\"equipSkills\":[" + cards
-            + "],\"playerSkills\":[" + string.Join(",", Enumerable.Repeat("\"Null\"", 10)) + "],\"playerSkillGroups\":[" + groups + "]}");
-        run.Play();
-        string addition = run.Save("additionData.json").Replace("\"conditionGuideState\":[]",
-            "\"conditionGuideState\":[\"OpenAcupointGuide\",\"OpenBlueprintGuide\",\"OpenEquipmentGuide\"]");
-        File.WriteAllText(Path.Combine(run.DataDir, "additionData.json"), addition);
-        return run;
-    }
-
-    static string[] Looks(string output)
-    {
-        return output.Split("> look").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
+        return SavedPlayer.Start("currentSceneLevel=" + level, "maxPassedSceneLevel=" + (level - 1), "saveMoney=\"500\"",
+            "equipSkills=[" + cards + "]", "playerSkillGroups=[" + groups + "]");
     }
 
     [Fact]
@@ -38,7 +25,7 @@ public class SkillBookTests
                 "tap UI_NewSkillUp(Clone)/backButton", "look", "tap UI_SkillDetail(Clone)/backButton", "tap AlayoutGroup/OpSkill2/skillButton",
                 "tap activeSkillButton", "tap UI_Skills(Clone)/backButton", "wait 1", "look");
             Assert.DoesNotContain("Exception", output);
-            var looks = Looks(output);
+            var looks = HostRun.Looks(output);
             Assert.Contains("nameImage \"长拳\"\n|   skillTypeName \"长拳\"\n|   startLvtext \"2\"\n|   matText \"12/10\"", looks[0]);
             Assert.Contains("skillButton [button, off]\n|   nameImage \"伏虎拳\"", looks[0]);
             Assert.Equal(12, looks[0].Split("nameImage").Length - 1);
@@ -64,7 +51,7 @@ public class SkillBookTests
         using (var run = Returning(15, "\"A,10\",\"B,10\",\"A,10\",\"B,10\"", Group(0, "3,0,0,0", "0,3,0,0") + "," + Group(1, "1,0,0,0", "0,0,0,0") + "," + Group(2, "0,0,0,0", "0,0,0,0")))
         {
             string output = run.Play("wait 30", "tap getButton", "wait 1", "look", "tap uiGetButton", "tap SkillButton", "look");
-            var looks = Looks(output);
+            var looks = HostRun.Looks(output);
             Assert.Contains("| UI_NewSkill(Clone)", looks[0]);
             Assert.Contains("uiSkillName \"罗汉拳\"", looks[0]);
             Assert.Contains("newSkillHint \"新\"\n|   skillButton [button]\n|   nameImage \"罗汉拳\"\n|   skillTypeName \"罗汉\"\n|   startLvtext \"1\"\n|   matText \"1/5\"", looks[1]);
