@@ -10,11 +10,9 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount { get; internal set; }
     }
 
     internal static class Lifecycle
@@ -209,9 +207,7 @@ namespace UnityEngine
             Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.unscaledTime += dt;
             Time.realtimeSinceStartup += dt;
-            Time.frameCount++;
 
             var posts = s_Posts.ToArray();
             s_Posts.Clear();
@@ -259,7 +255,6 @@ namespace UnityEngine
             s_Coroutines.RemoveAll(c => c.done);
         }
 
-        public static void ApplicationPause(bool paused) { SendAll("OnApplicationPause", false, paused); }
         public static void ApplicationQuit() { SendAll("OnApplicationQuit", false); }
     }
 }

@@ -38,7 +38,6 @@ namespace UnityEngine
         {
             get { var t = m_Transform; while (t.m_Parent != null) t = t.m_Parent; return t.m_GameObject; }
         }
-        internal bool isAsset { get { return Root.m_Asset; } }
         internal bool inScene { get { return !m_Destroyed && !Root.m_Asset; } }
         internal bool isLive { get { return inScene && activeInHierarchy; } }
 
@@ -117,24 +116,14 @@ namespace UnityEngine
         {
             // As the game's engine does: the object itself always, below it only what is active.
             var list = new List<T>();
-            foreach (var c in m_Components) if (c is T x && !c.m_Destroyed) list.Add(x);
-            foreach (var child in m_Transform.m_Children) Collect(child, includeInactive, list);
+            Collect(m_Transform, includeInactive, list, true);
             return list.ToArray();
         }
-        static void Collect<T>(Transform t, bool includeInactive, List<T> list)
+        static void Collect<T>(Transform t, bool includeInactive, List<T> list, bool self = false)
         {
-            if (!includeInactive && !t.m_GameObject.m_ActiveSelf) return;
+            if (!self && !includeInactive && !t.m_GameObject.m_ActiveSelf) return;
             foreach (var c in t.m_GameObject.m_Components) if (c is T x && !c.m_Destroyed) list.Add(x);
             foreach (var child in t.m_Children) Collect(child, includeInactive, list);
-        }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = m_Transform; t != null; t = t.m_Parent)
-            {
-                var c = t.m_GameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
         }
 
         public static GameObject Find(string name)

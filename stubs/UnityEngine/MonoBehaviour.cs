@@ -45,14 +45,9 @@ namespace UnityEngine
         {
             EngineLoop.s_Invokes.Add(new EngineLoop.PendingInvoke { owner = this, method = methodName, due = Time.time + time });
         }
-        public void CancelInvoke() { EngineLoop.s_Invokes.RemoveAll(i => ReferenceEquals(i.owner, this)); }
         public void CancelInvoke(string methodName)
         {
             EngineLoop.s_Invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName);
-        }
-        public bool IsInvoking(string methodName)
-        {
-            return EngineLoop.s_Invokes.Exists(i => ReferenceEquals(i.owner, this) && i.method == methodName);
         }
     }
 
@@ -63,7 +58,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }

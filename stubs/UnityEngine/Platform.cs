@@ -35,8 +35,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        internal static bool quitRequested;
-
         public static int targetFrameRate { get; set; } = -1;
         public static bool isPlaying => true;
 
@@ -52,7 +50,7 @@ namespace UnityEngine
             }
         }
 
-        public static void Quit() => quitRequested = true;
+        public static void Quit() { }
     }
 
     public static class PlayerPrefs
