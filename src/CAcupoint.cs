@@ -92,6 +92,10 @@ public class CAcupoint : MonoBehaviour
         foreach (var acupoint in CAcupoints)
         {
             output = acupoint.Value.GetAtkMulti();
+            if (output > 2f)
+            {
+                break;
+            }
         }
         return output;
     }
@@ -106,6 +110,10 @@ public class CAcupoint : MonoBehaviour
         foreach (var acupoint in CAcupoints)
         {
             output = acupoint.Value.GetBonusMulti();
+            if (output > 2f)
+            {
+                break;
+            }
         }
         return output;
     }

@@ -142,7 +142,7 @@ public class DayRewardManager : MonoSinglton<DayRewardManager>
         }
 
         //连续登录奖励
-        if (MonoSinglton<GameManager>.Instance.GetPlayerData().getSignRewardDay < MonoSinglton<GameConfigMgr>.Instance.gameConfig.rewardInfos.Count)
+        if (MonoSinglton<GameManager>.Instance.GetPlayerData().getSignRewardDay + 1 < MonoSinglton<GameConfigMgr>.Instance.gameConfig.rewardInfos.Count)
         {
             if (MonoSinglton<GameManager>.Instance.GetPlayerData().canGetSignReward && !show)
             {

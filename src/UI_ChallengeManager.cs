@@ -93,7 +93,9 @@ public class UI_ChallengeManager : UIBase
     public void BindChallenge()
     {
         // Closes this screen before opening the stage screen, which gets the stage item picked in
-        // ChooseMap.
+        // ChooseMap. A map whose five stages are won has no stage left to fight.
+        if (MonoSinglton<GameManager>.Instance.GetAdditionData().challengeResult[CurMapIndex] >= 5)
+            return;
         MonoSinglton<UIMgr>.Instance.CloseUI(Identity, false);
         MonoSinglton<UIMgr>.Instance.OpenUI<UI_ChallengeMode>("UI_ChallengeMode").SetupChallenge(_challengeItem);
     }
@@ -259,8 +261,8 @@ public class UI_ChallengeManager : UIBase
             }
             PointTips.transform.SetParent(ChallengeGroup.GetChild(index).transform);
             PointTips.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
-            ui_ChallengeSwap.RefreshState();
         }
+        ui_ChallengeSwap.RefreshState();
     }
 
     void CloseTips()

@@ -234,6 +234,9 @@ public class UI_Main : UIBase
             MonoSinglton<UIMgr>.Instance.OpenUI<UI_AdPop>("UI_AdPop").OpenPop(UI_AdPop.ADType.DOUBLEBOUNS);
         });
         RefrencePowerButton.onClick.AddListener(ShowReferencePower);
+        LvButton.onClick.AddListener(() => {
+            MonoSinglton<UIMgr>.Instance.OpenUI<UI_Lv>("UI_Lv");
+        });
 
 
         MonoSinglton<GameManager>.Instance.GetSkillGroup(SkillGroupData.GroupType.A).AddGroupIndexCB(RefreshAllGroupSkill);

@@ -102,8 +102,9 @@ public class UI_Skills : UIBase
         //buyLevel
         int buyLevel = MonoSinglton<GameManager>.Instance.GetPlayerData().buyLevel;
         buyLevelText.text = buyLevel.ToString();
-        // The track is at max when the config has no data for the next level.
-        var buyData = MonoSinglton<GameConfigMgr>.Instance.FindBuyData(buyLevel + 1);
+        // The track shows the cost of the next step, which is spent at the current level, and is
+        // at max from MaxBuyLevel on.
+        var buyData = buyLevel < MonoSinglton<GameConfigMgr>.Instance.MaxBuyLevel ? MonoSinglton<GameConfigMgr>.Instance.FindBuyData(buyLevel) : null;
         if (buyData == null)
         {
             buyLevelFill.fillAmount = 1;

@@ -60,11 +60,13 @@ public class AcupointTests
     }
 
     [Fact]
-    public void OpenPointsOfAllLinesAddUpAndOnlyAFinishedLineGivesItsEffect()
+    public void OpenPointsOfAllLinesAddUpAndOnlyAFinishedLineGivesItsEffectWhichTheDoubleAttackKeeps()
     {
-        using (var run = SavedPlayer.Start("maxPassedSceneLevel=35", "currentSceneLevel=35", "a.playerAcupoints=[{\"uid\":1,\"unlockIndex\":4},{\"uid\":2,\"unlockIndex\":0}]"))
+        using (var run = SavedPlayer.Start("maxPassedSceneLevel=35", "currentSceneLevel=35", "a.playerAcupoints=[{\"uid\":1,\"unlockIndex\":4},{\"uid\":2,\"unlockIndex\":0}]",
+            "lastDoubleAttackTime=\"" + DateTime.Now.ToBinary() + "\""))
         {
-            string output = run.Play("tap AcupointsButton", "tap GainAcuButton", "tap TotalButton", "look");
+            string output = run.Play("wait 1", "tap AcupointsButton", "tap GainAcuButton", "tap TotalButton", "look");
+            Assert.Contains("MultiRateText \"X2.5\"", output);
             Assert.Contains("AcuNameText \"督脉\"", output);
             Assert.Contains("pointNameText \"腰俞\"", output);
             Assert.Contains("pointAtkText \"135%   <color=#ffcc33>+10%", output);

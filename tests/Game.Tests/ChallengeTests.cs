@@ -65,13 +65,15 @@ public class ChallengeTests
     }
 
     [Fact]
-    public void TheBoxOfAClearedMapPaysItsAwardThenASwapStartedAndCollectedAfterItsHoursPaysIronButTheAdDoubleIsRefused()
+    public void AClearedMapFightsNoStageItsBoxPaysItsAwardThenASwapStartedAndCollectedAfterItsHoursPaysIronButTheAdDoubleIsRefused()
     {
         using (var run = Returning(25, "5,0"))
         {
-            string output = run.Play("wait 3", "tap ChallengeButton", "wait 1", "tap Box", "look", "tap UI_Reward(Clone)/getButton", "wait 2",
-                "tap UI_ChallengeManager(Clone)/BackButton", "wait 5", "tap ChallengeButton", "wait 1", "tap Time4h", "tap SwapButton", "look");
+            string output = run.Play("wait 3", "tap ChallengeButton", "wait 1", "tap challengeButton", "wait 1", "tap Box", "look",
+                "tap UI_Reward(Clone)/getButton", "wait 2", "tap Time4h", "tap SwapButton", "look");
+            Assert.DoesNotContain("Exception", output);
             var looks = HostRun.Looks(output);
+            Assert.Equal("", Screen(looks[0], "UI_ChallengeMode"));
             Assert.Contains("descText \"元宝、铁块和精良图纸\"\n|   Num \"x50\"\n|   Num \"x30\"\n|   Num \"x1\"", Screen(looks[0], "UI_Reward"));
             Assert.Contains("swapRestTimeText \"04:00:00\"", looks[1]);
             string save = run.Save("additionData.json");
