@@ -70,7 +70,7 @@ public class AcupointEffect : MonoBehaviour
         else
         {
             timer += Time.deltaTime;
-            transform.Translate(transform.up * Time.deltaTime * 4);
+            transform.Translate(Vector3.up * Time.deltaTime * 4);
         }
     }
 }

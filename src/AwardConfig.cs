@@ -1,6 +1,7 @@
 // Stands in for the game's missing AwardConfig asset class (Config/Reward, keyed by asset name).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -65,7 +66,7 @@ public class AwardConfig : ScriptableObject
             string[] cols = lines[i].Split(',');
             Reward reward = new Reward();
             reward.kind = (RewardKind)Enum.Parse(typeof(RewardKind), cols[0]);
-            reward.count = double.Parse(cols[1]);
+            reward.count = double.Parse(cols[1], CultureInfo.InvariantCulture);
             switch (reward.kind)
             {
                 case RewardKind.SkillMat:

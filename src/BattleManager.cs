@@ -467,7 +467,7 @@ public class BattleManager : MonoSinglton<BattleManager>
 
         EnemyData enemyData = MonoSinglton<GameConfigMgr>.Instance.FindEnemyDataByUid(MonoSinglton<SpawnManager>.Instance.GetCurrentEnemyUID());
         CControler enemy = GenerateNewEnemy(enemyData);
-        playerEnemyCtls.Add(enemy);
+        if (enemy != null) playerEnemyCtls.Add(enemy);
     }
 
     /// <summary>
@@ -505,7 +505,7 @@ public class BattleManager : MonoSinglton<BattleManager>
     {
         EnemyData enemyData = MonoSinglton<GameConfigMgr>.Instance.FindEnemyDataByUid(MonoSinglton<SpawnManager>.Instance.GetCurrentEnemyUID());
         CControler enemy = GenerateNewEnemy(enemyData);
-        playerEnemyCtls.Add(enemy);
+        if (enemy != null) playerEnemyCtls.Add(enemy);
     }
 
     /// <summary>
@@ -517,7 +517,7 @@ public class BattleManager : MonoSinglton<BattleManager>
 
         EnemyData enemyData = MonoSinglton<GameConfigMgr>.Instance.FindEnemyDataByUid(MonoSinglton<SpawnManager>.Instance.GetCurrentEnemyUID());
         CControler enemy = GenerateNewEnemy(enemyData);
-        playerEnemyCtls.Add(enemy);
+        if (enemy != null) playerEnemyCtls.Add(enemy);
     }
 
     /// <summary>
@@ -536,7 +536,7 @@ public class BattleManager : MonoSinglton<BattleManager>
         foreach (CControler enemy in playerEnemyCtls)
         {
             // Live enemies are destroyed with no null check, while dead ones are checked first.
-            // Entries in playerEnemyCtls are assumed to be non-null here.
+            // The spawners add no null entry to playerEnemyCtls.
             GameObject.DestroyImmediate(enemy.gameObject);
         }
         playerEnemyCtls.Clear();

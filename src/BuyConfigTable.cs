@@ -1,5 +1,6 @@
 // Stands in for the game's missing BuyConfigTable (Config/Table/BuyConfig).
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Buy levels, CSV header "BuyLevel,BuyCost,NeedMat": BuyCost is the price of a card of that level,
@@ -28,7 +29,7 @@ public class BuyConfigTable : CSVTable
             }
             string[] dataStrs = tableLines[i].Split(',');
             int level = int.Parse(dataStrs[0]);
-            tableDic.Add(level, new BuyConfigData { BuyCost = double.Parse(dataStrs[1]), NeedMat = int.Parse(dataStrs[2]) });
+            tableDic.Add(level, new BuyConfigData { BuyCost = double.Parse(dataStrs[1], CultureInfo.InvariantCulture), NeedMat = int.Parse(dataStrs[2]) });
             if (level > MaxBuyLevel)
             {
                 MaxBuyLevel = level;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 [RequireComponent(typeof(CStatus))]
@@ -757,8 +758,8 @@ public class CControler : MonoBehaviour
     /// <summary>
     /// Launches this fighter upward. ForceMode.VelocityChange takes effect on the next physics
     /// step, so the current y velocity plus the added y gives the launch speed v1. Example: with v1
-    /// = 9.81 and g = 9.81, upTime = 1 and h = 9.81 + 4.905 = 14.715, so downTime = sqrt(2 * 14.715
-    /// / 9.81) ≈ 1.73.
+    /// = 9.81 and g = 9.81, upTime = 1 and h = 9.81 - 4.905 = 4.905, so downTime = sqrt(2 * 4.905
+    /// / 9.81) = 1.
     /// </summary>
     void Selflow(Vector3 flow_init_Speed)
     {
@@ -768,7 +769,7 @@ public class CControler : MonoBehaviour
         var v1 = Mathf.Abs((rigi.velocity.y + flow_init_Speed.y));
         var g = Mathf.Abs(Physics.gravity.y);
         curFloatParam.upTime = v1 / g;
-        var h = (v1) * curFloatParam.upTime + 0.5f * g * curFloatParam.upTime * curFloatParam.upTime;
+        var h = (v1) * curFloatParam.upTime - 0.5f * g * curFloatParam.upTime * curFloatParam.upTime;
         curFloatParam.downTime = Mathf.Sqrt(2 * h / g);
         characterFSM.SwitchState<FloatStartState>();
     }
@@ -783,7 +784,7 @@ public class CControler : MonoBehaviour
         var v1 = Mathf.Abs((rigi.velocity.y + flow_init_Speed.y));
         var g = Mathf.Abs(Physics.gravity.y);
         curFloatParam.upTime = v1 / g;
-        var h = (v1) * curFloatParam.upTime + 0.5f * g * curFloatParam.upTime * curFloatParam.upTime;
+        var h = (v1) * curFloatParam.upTime - 0.5f * g * curFloatParam.upTime * curFloatParam.upTime;
         curFloatParam.downTime = Mathf.Sqrt(2 * h / g);
         SwitchState(stateName);
     }
@@ -849,11 +850,11 @@ public class CControler : MonoBehaviour
             return;
         }
         string[] data = height_distance.Split(',');
-        Vector3 floatSpeed = Utils.GetFloatSpeed(float.Parse(data[0]), float.Parse(data[1]), CForward);
+        Vector3 floatSpeed = Utils.GetFloatSpeed(float.Parse(data[0], CultureInfo.InvariantCulture), float.Parse(data[1], CultureInfo.InvariantCulture), CForward);
         var cControler = MonoSinglton<BattleManager>.Instance.GetOther(isPlayer);
         if (cControler.CurState == "BlockState")
         {
-            cControler.MoveTo(cControler.transform.position + CForward * float.Parse(data[1]), float.Parse(data[1]) / floatSpeed.y);
+            cControler.MoveTo(cControler.transform.position + CForward * float.Parse(data[1], CultureInfo.InvariantCulture), float.Parse(data[1], CultureInfo.InvariantCulture) / floatSpeed.y);
             OnBlockingSucceed();
         }
         else
@@ -999,7 +1000,7 @@ public class CControler : MonoBehaviour
         }
         string[] data = effectID_effectOffset.Split(',');
         string effectID = data[0];
-        Vector3 effectOffset = new Vector3(float.Parse(data[1]), float.Parse(data[2]), float.Parse(data[3]));
+        Vector3 effectOffset = new Vector3(float.Parse(data[1], CultureInfo.InvariantCulture), float.Parse(data[2], CultureInfo.InvariantCulture), float.Parse(data[3], CultureInfo.InvariantCulture));
 
         if (follow)
         {
@@ -1009,7 +1010,7 @@ public class CControler : MonoBehaviour
         {
             //应该算上角色的模型尺寸
             Vector3 charModelScale = cControler.CharModel.localScale;
-            Vector3 effectLocalOffset = cControler.transform.position + new Vector3(charModelScale.x * effectOffset.x, charModelScale.y * effectOffset.y, cControler.transform.localScale.z * charModelScale.z * charModelScale.z * effectOffset.z);
+            Vector3 effectLocalOffset = cControler.transform.position + new Vector3(charModelScale.x * effectOffset.x, charModelScale.y * effectOffset.y, cControler.transform.localScale.z * charModelScale.z * effectOffset.z);
             this.PlayEffect(effectID, showTime, null, effectLocalOffset, canRevert);
         }
     }
@@ -1020,7 +1021,7 @@ public class CControler : MonoBehaviour
     {
         string[] data = effectID_effectOffset.Split(',');
         string effectID = data[0];
-        Vector3 effectOffset = new Vector3(float.Parse(data[1]), float.Parse(data[2]), float.Parse(data[3]));
+        Vector3 effectOffset = new Vector3(float.Parse(data[1], CultureInfo.InvariantCulture), float.Parse(data[2], CultureInfo.InvariantCulture), float.Parse(data[3], CultureInfo.InvariantCulture));
         if (follow)
         {
             this.PlayEffect(effectID, showTime, rootBone, effectOffset, canRevert);

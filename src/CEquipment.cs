@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -174,7 +175,7 @@ public class CEquipment : MonoBehaviour
                 {
                     // The first effect parameter must parse as a float. A malformed config string
                     // makes float.Parse throw.
-                    total += float.Parse(effect.unitEffect.effectParams[0]);
+                    total += float.Parse(effect.unitEffect.effectParams[0], CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -199,7 +200,7 @@ public class CEquipment : MonoBehaviour
             {
                 if (effect.unitEffect.effectType == EquipmentData.EffectType.HpAddition)
                 {
-                    total += float.Parse(effect.unitEffect.effectParams[0]);
+                    total += float.Parse(effect.unitEffect.effectParams[0], CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -227,7 +228,7 @@ public class CEquipment : MonoBehaviour
                 if (effect.unitEffect.effectType == EquipmentData.EffectType.EnhanceSkillAtk && group == effect.unitEffect.effectParams[0])
                 {
                     // The second parameter is the added fraction for the matched group.
-                    total += float.Parse(effect.unitEffect.effectParams[1]);
+                    total += float.Parse(effect.unitEffect.effectParams[1], CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -249,7 +250,7 @@ public class CEquipment : MonoBehaviour
             {
                 if (effect.unitEffect.effectType == EquipmentData.EffectType.EnhanceSkillHp && group == effect.unitEffect.effectParams[0])
                 {
-                    total += float.Parse(effect.unitEffect.effectParams[1]);
+                    total += float.Parse(effect.unitEffect.effectParams[1], CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -270,7 +271,7 @@ public class CEquipment : MonoBehaviour
             {
                 if (effect.unitEffect.effectType == EquipmentData.EffectType.HealAddition)
                 {
-                    total += float.Parse(effect.unitEffect.effectParams[0]);
+                    total += float.Parse(effect.unitEffect.effectParams[0], CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -297,7 +298,7 @@ public class CEquipment : MonoBehaviour
             {
                 if (effect.unitEffect.effectType == EquipmentData.EffectType.DoubleAddition)
                 {
-                    total += float.Parse(effect.unitEffect.effectParams[0]);
+                    total += float.Parse(effect.unitEffect.effectParams[0], CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -318,7 +319,7 @@ public class CEquipment : MonoBehaviour
             {
                 if (effect.unitEffect.effectType == EquipmentData.EffectType.MoneyAddition)
                 {
-                    total += float.Parse(effect.unitEffect.effectParams[0]);
+                    total += float.Parse(effect.unitEffect.effectParams[0], CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -364,7 +365,7 @@ public class CEquipment : MonoBehaviour
             {
                 if (effect.unitEffect.effectType == EquipmentData.EffectType.EnhanceBuffValue && cBuffType.ToString() == effect.unitEffect.effectParams[0])
                 {
-                    total += float.Parse(effect.unitEffect.effectParams[1]);
+                    total += float.Parse(effect.unitEffect.effectParams[1], CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -385,7 +386,7 @@ public class CEquipment : MonoBehaviour
             {
                 if (effect.unitEffect.effectType == EquipmentData.EffectType.EnhanceCriticalDmg)
                 {
-                    total += float.Parse(effect.unitEffect.effectParams[0]);
+                    total += float.Parse(effect.unitEffect.effectParams[0], CultureInfo.InvariantCulture);
                 }
             }
         }

@@ -1,5 +1,6 @@
 // Stands in for the game's missing ChallengeData class (one challenge map, built by GameConfigMgr).
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -40,7 +41,7 @@ public class ChallengeData
             ChallengeItem item = new ChallengeItem();
             item.challengeIndex = int.Parse(cols[0]);
             item.challengeSpawnId = cols[1];
-            item.dangerDegree = float.Parse(cols[2]);
+            item.dangerDegree = float.Parse(cols[2], CultureInfo.InvariantCulture);
             item.ironCount = int.Parse(cols[3]);
             item.blueprintConfig = string.Join(",", cols, 4, 3);
             ChallengeItems.Add(item);

@@ -232,7 +232,7 @@ public class ChallengeSwapManager : Singlton<ChallengeSwapManager>
         }
 
         //掉落一张图纸
-        if (UnityEngine.Random.Range(0, 100) >= blueprintDrop.dropRate * 100f)
+        if (UnityEngine.Random.Range(0, 100) < blueprintDrop.dropRate * 100f)
         {
             swapResult.printCount = 1;
             float randomValue = UnityEngine.Random.Range(0f, 1f);

@@ -69,7 +69,7 @@ public class DayRewardManager : MonoSinglton<DayRewardManager>
                 }
 
                 //每天刷新一些东西
-                if (localDayOfYear < 0 || updatedNow.DayOfYear < localDayOfYear || updatedNow.DayOfYear - localDayOfYear > 1 || (updatedNow.DayOfYear - localDayOfYear == 1 && updatedNow.Hour >= 5) || (updatedNow.DayOfYear == localDayOfYear && localHourOfDay > 0 && localHourOfDay < 5 && updatedNow.Hour >= 5))
+                if (localDayOfYear < 0 || updatedNow.DayOfYear < localDayOfYear || updatedNow.DayOfYear - localDayOfYear > 1 || (updatedNow.DayOfYear - localDayOfYear == 1 && updatedNow.Hour >= 5) || (updatedNow.DayOfYear == localDayOfYear && localHourOfDay >= 0 && localHourOfDay < 5 && updatedNow.Hour >= 5))
                 {
                     MonoSinglton<GameManager>.Instance.GetAdditionData().schoolData.dailyRefreshMissionCount = 0;
                     MonoSinglton<GameManager>.Instance.GetPlayerData().dayOfYear = updatedNow.DayOfYear;
@@ -102,6 +102,7 @@ public class DayRewardManager : MonoSinglton<DayRewardManager>
         {
             Debug.Log("Sync Timestamp Error => " + ex.Message + "\r\n" + ex.StackTrace);
         }
+        wr.Dispose();
         
         // Resyncs every 5 real seconds whether or not the request failed, so daily resets also
         // happen mid-session.

@@ -61,7 +61,7 @@ public class EnemyDieEffect : MonoBehaviour
         else
         {
             timer += Time.deltaTime;
-            transform.Translate(transform.up * Time.deltaTime * 4);
+            transform.Translate(Vector3.up * Time.deltaTime * 4);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public class EquipmentHelper
@@ -17,34 +18,34 @@ public class EquipmentHelper
         switch (effect.effectType)
         {
             case EquipmentData.EffectType.AtkAddition:
-                str = string.Format("攻击力增加,{0}%", float.Parse(effect.effectParams[0]) * 100);
+                str = string.Format("攻击力增加,{0}%", float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture) * 100);
                 break;
             case EquipmentData.EffectType.HpAddition:
-                str = string.Format("生命值增加,{0}%", float.Parse(effect.effectParams[0]) * 100);
+                str = string.Format("生命值增加,{0}%", float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture) * 100);
                 break;
             case EquipmentData.EffectType.EnhanceSkillAtk:
                 // param 0 is "GroupType,n" with n counted from 1, so 1 is subtracted to get the
                 // skill index.
                 string[] atkgroupinfo = effect.effectParams[0].Split(',');
                 SkillGroupData.SingleSkillData atkskilldata = MonoSinglton<GameManager>.Instance.GetSkillGroup((SkillGroupData.GroupType)System.Enum.Parse(typeof(SkillGroupData.GroupType), atkgroupinfo[0])).GetSingleSkillData(int.Parse(atkgroupinfo[1])-1);
-                str = string.Format("{0}攻击力增加,{1}%", atkskilldata.skillData.skillName, float.Parse(effect.effectParams[1]) * 100);
+                str = string.Format("{0}攻击力增加,{1}%", atkskilldata.skillData.skillName, float.Parse(effect.effectParams[1], CultureInfo.InvariantCulture) * 100);
                 break;
             case EquipmentData.EffectType.EnhanceSkillHp:
                 string[] hpgroupinfo = effect.effectParams[0].Split(',');
                 SkillGroupData.SingleSkillData hpskilldata = MonoSinglton<GameManager>.Instance.GetSkillGroup((SkillGroupData.GroupType)System.Enum.Parse(typeof(SkillGroupData.GroupType), hpgroupinfo[0])).GetSingleSkillData(int.Parse(hpgroupinfo[1])-1);
-                str = string.Format("{0}生命值增加,{1}%", hpskilldata.skillData.skillName, float.Parse(effect.effectParams[1]) * 100);
+                str = string.Format("{0}生命值增加,{1}%", hpskilldata.skillData.skillName, float.Parse(effect.effectParams[1], CultureInfo.InvariantCulture) * 100);
                 break;
             case EquipmentData.EffectType.EnhanceCriticalDmg:
-                str = string.Format("暴击伤害增加,{0}%", float.Parse(effect.effectParams[0]) * 100);
+                str = string.Format("暴击伤害增加,{0}%", float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture) * 100);
                 break;
             case EquipmentData.EffectType.HealAddition:
-                str = string.Format("回复增加,{0}%", float.Parse(effect.effectParams[0]) * 100);
+                str = string.Format("回复增加,{0}%", float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture) * 100);
                 break;
             case EquipmentData.EffectType.MoneyAddition:
-                str = string.Format("内力获取增加,{0}%",float.Parse(effect.effectParams[0]) * 100);
+                str = string.Format("内力获取增加,{0}%",float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture) * 100);
                 break;
             case EquipmentData.EffectType.DoubleAddition:
-                str = string.Format("双倍攻击增加,{0}%", float.Parse(effect.effectParams[0]) * 100);
+                str = string.Format("双倍攻击增加,{0}%", float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture) * 100);
                 break;
             case EquipmentData.EffectType.EnhanceBuffValue:
                 // param 0 must be the exact name of a CBuffType member, or Enum.Parse throws.
@@ -55,7 +56,7 @@ public class EquipmentHelper
                         string str5 = "少林拳的强化效果";
                         string str6 = "增加";
                         string str8 = ",";
-                        float num5 = float.Parse(effect.effectParams[1]) * 100;
+                        float num5 = float.Parse(effect.effectParams[1], CultureInfo.InvariantCulture) * 100;
                         str = str5 + str6 + str8 + num5 + "%";
                         break;
                     case CBuffType.baoji:
@@ -64,70 +65,70 @@ public class EquipmentHelper
                         string str10 = ",";
                         // Crit and combo chances are stored as percentages and not scaled; the
                         // other values are ratios multiplied by 100.
-                        float num6 = float.Parse(effect.effectParams[1]);
+                        float num6 = float.Parse(effect.effectParams[1], CultureInfo.InvariantCulture);
                         str = str7 + str9 + str10 + num6 + "%";
                         break;
                     case CBuffType.lianji:                        
                         string str1 = "降龙十八掌的连击几率";
                         string str2 = "提高";
                         string str3 = ",";
-                        float num1 = float.Parse(effect.effectParams[1]);
+                        float num1 = float.Parse(effect.effectParams[1], CultureInfo.InvariantCulture);
                         str = str1 + str2 + str3 + num1 + "%";
                         break;
                     case CBuffType.xixue:                        
                         string str11 = "八极拳的吸血效果";
                         string str12 = "提高";
                         string str14 = ",";
-                        float num7 = float.Parse(effect.effectParams[1]) * 100;
+                        float num7 = float.Parse(effect.effectParams[1], CultureInfo.InvariantCulture) * 100;
                         str = str11 + str12 + str14 + num7 + "%";
                         break;
                     case CBuffType.du: 
                         string str15= "升龙霸的内伤伤害";
                         string str16 = "提高";
                         string str18 = ",";
-                        float num8 = float.Parse(effect.effectParams[1]) * 100;
+                        float num8 = float.Parse(effect.effectParams[1], CultureInfo.InvariantCulture) * 100;
                         str = str15 + str16 + str18 + num8 + "%";
                         break;
                     case CBuffType.pofang:                        
                         string str19 = "梯云纵的破防效果持续时间";
                         string str20 = "增加";
                         string str22 = ",";
-                        float num9 = float.Parse(effect.effectParams[1]) * 100;
+                        float num9 = float.Parse(effect.effectParams[1], CultureInfo.InvariantCulture) * 100;
                         str = str19 + str20 + str22 + num9 + "%";
                         break;
                     case CBuffType.shixue:                        
                         string str23= "无影脚的嗜血效果";
                         string str24 = "提高";
                         string str26 = ",";
-                        float num10 = float.Parse(effect.effectParams[1]) * 100;
+                        float num10 = float.Parse(effect.effectParams[1], CultureInfo.InvariantCulture) * 100;
                         str = str23 + str24 + str26 + num10 + "%";
                         break;
                     case CBuffType.shuairuo:
                         string str27 = "凌波微步的衰弱效果";
                         string str28 = "提高";
                         string str29 = ",";
-                        float num11 = float.Parse(effect.effectParams[1]) * 100;
+                        float num11 = float.Parse(effect.effectParams[1], CultureInfo.InvariantCulture) * 100;
                         str = str27 + str28 + str29 + num11 + "%";
                         break;
                     case CBuffType.tiebi:                        
                         string str31 = "金钟罩的持续时间";
                         string str32 = "增加";
                         string str34 = ",";
-                        float num13 = float.Parse(effect.effectParams[1]) * 100;
+                        float num13 = float.Parse(effect.effectParams[1], CultureInfo.InvariantCulture) * 100;
                         str = str31 + str32 + str34 + num13 + "%";
                         break;
                     case CBuffType.huifu:                        
                         string str35 = "九阳神功的回复效果";
                         string str36 = "提高";
                         string str38 = ",";
-                        float num14 = float.Parse(effect.effectParams[1]) * 100;
+                        float num14 = float.Parse(effect.effectParams[1], CultureInfo.InvariantCulture) * 100;
                         str = str35 + str36 + str38 + num14 + "%";
                         break;
                     case CBuffType.xuli:                        
                         string str39 = "易筋经的蓄力效果";
                         string str40 = "延长";
                         string str42 = ",";
-                        float num15 = float.Parse(effect.effectParams[1]) * 100;
+                        float num15 = float.Parse(effect.effectParams[1], CultureInfo.InvariantCulture) * 100;
                         str = str39 + str40 + str42 + num15 + "%";
                         break;
                     case CBuffType.paidu:

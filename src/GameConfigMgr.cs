@@ -226,9 +226,9 @@ public class GameConfigMgr : MonoSinglton<GameConfigMgr> {
         }
     }
     /// <summary>
-    /// Starts at 1, so MaxAcupointIndex is only set when some asset has a uid above 1. With uids 1,
-    /// 2 and 3, the max uid ends as 3 and the index comes from uid 3's list (for example, 5
-    /// acupoints gives 4).
+    /// Starts at 1, and MaxAcupointIndex is set from the asset with the largest uid, uid 1 included.
+    /// With uids 1, 2 and 3, the max uid ends as 3 and the index comes from uid 3's list (for
+    /// example, 5 acupoints gives 4).
     /// </summary>
     public int MaxAcupointUid { get; private set; } = 1;
     public int MaxAcupointIndex { get; private set; }
@@ -245,7 +245,7 @@ public class GameConfigMgr : MonoSinglton<GameConfigMgr> {
             acupointsDatas.Add(asset.uid, asset);
             // Load order does not matter here: the index always follows the asset that holds the
             // largest uid.
-            if (asset.uid > MaxAcupointUid) {
+            if (asset.uid >= MaxAcupointUid) {
                 MaxAcupointUid = asset.uid;
                 MaxAcupointIndex = asset.acupoints.Count - 1;
             }

@@ -352,7 +352,7 @@ public class GameManager : MonoSinglton<GameManager>
             playerSaveData.SubCoin(coin);
 
             //消费银元
-            Tea.costCoins("coin", method, (int)coin, null);
+            Tea.costCoins("gold", method, (int)coin, null);
 
             Save();
 
@@ -1305,7 +1305,16 @@ public class GameManager : MonoSinglton<GameManager>
 
     private void OnApplicationQuit()
     {
-        SaveOfflineTime();
+        // As on pause, the previous session's timestamp is kept until its earnings are worked out;
+        // the rest is saved either way.
+        if (hasCalculateOffline)
+        {
+            SaveOfflineTime();
+        }
+        else
+        {
+            Save();
+        }
     }
 
     public void GainBox(UI_Box.BoxType boxType)
@@ -2581,7 +2590,7 @@ public class GameManager : MonoSinglton<GameManager>
                 data.schoolData.discipleSavaData[i].exp = 0;
             }
 
-            SortType = SortType.SortByEquip;
+            data.SortType = SortType.SortByEquip;
 
             // Starts with 4 empty equipment slots and 5 equipment materials.
             for (int i = 0; i < 4; i++)

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -88,7 +89,7 @@ public class PlayerAcupoint
         }
         if(acupointsData.effectData.effectType == AcupointsData.EffectType.D_AtkMulti)
         {
-            value = float.Parse(acupointsData.effectData.effectParams[0]);
+            value = float.Parse(acupointsData.effectData.effectParams[0], CultureInfo.InvariantCulture);
         }
         return value;
     }
@@ -102,7 +103,7 @@ public class PlayerAcupoint
         }
         if (acupointsData.effectData.effectType == AcupointsData.EffectType.D_BonusMulti)
         {
-            value = float.Parse(acupointsData.effectData.effectParams[0]);
+            value = float.Parse(acupointsData.effectData.effectParams[0], CultureInfo.InvariantCulture);
         }
         return value;
     }
@@ -116,7 +117,7 @@ public class PlayerAcupoint
         }
         if (acupointsData.effectData.effectType == AcupointsData.EffectType.AutoDuration)
         {
-            value = float.Parse(acupointsData.effectData.effectParams[0]);
+            value = float.Parse(acupointsData.effectData.effectParams[0], CultureInfo.InvariantCulture);
         }
         return value;
     }
@@ -130,7 +131,7 @@ public class PlayerAcupoint
         }
         if (acupointsData.effectData.effectType == AcupointsData.EffectType.D_AtkDuration)
         {
-            value = float.Parse(acupointsData.effectData.effectParams[0]);
+            value = float.Parse(acupointsData.effectData.effectParams[0], CultureInfo.InvariantCulture);
         }
         return value;
     }
@@ -144,7 +145,7 @@ public class PlayerAcupoint
         }
         if (acupointsData.effectData.effectType == AcupointsData.EffectType.D_BonusDuration)
         {
-            value = float.Parse(acupointsData.effectData.effectParams[0]);
+            value = float.Parse(acupointsData.effectData.effectParams[0], CultureInfo.InvariantCulture);
         }
         return value;
     }

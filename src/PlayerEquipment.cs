@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -110,7 +111,7 @@ public class PlayerEquipment {
 			if (effect.effectType == EquipmentData.EffectType.AtkAddition)
 			{
 				// Effects of the same type add up, so two 0.1 attack entries give 0.2.
-				atkValue += float.Parse(effect.effectParams[0]);
+				atkValue += float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture);
 			}
 		}
 		return atkValue;
@@ -122,7 +123,7 @@ public class PlayerEquipment {
 		foreach (EquipmentData.EquipmentEffect effect in levelSetup.equipmentEffects) {
 			if (effect.effectType == EquipmentData.EffectType.HpAddition)
 			{
-				hpValue += float.Parse(effect.effectParams[0]);
+				hpValue += float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture);
 			}
 		}
 		return hpValue;
@@ -141,7 +142,7 @@ public class PlayerEquipment {
 			if (effect.effectType == EquipmentData.EffectType.EnhanceSkillAtk && 
 				typeId == effect.effectParams[0]) {
 
-				byValue += float.Parse(effect.effectParams[1]);
+				byValue += float.Parse(effect.effectParams[1], CultureInfo.InvariantCulture);
 			}
 		}
 		return byValue;
@@ -155,7 +156,7 @@ public class PlayerEquipment {
 			if (effect.effectType == EquipmentData.EffectType.EnhanceSkillHp && 
 				typeId == effect.effectParams[0]) {
 
-				byValue += float.Parse(effect.effectParams[1]);
+				byValue += float.Parse(effect.effectParams[1], CultureInfo.InvariantCulture);
 			}
 		}
 		return byValue;
@@ -168,7 +169,7 @@ public class PlayerEquipment {
 		foreach (EquipmentData.EquipmentEffect effect in levelSetup.equipmentEffects) {
 			if (effect.effectType == EquipmentData.EffectType.HealAddition)
 			{
-				atkValue += float.Parse(effect.effectParams[0]);
+				atkValue += float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture);
 			}
 		}
 		return atkValue;
@@ -179,7 +180,7 @@ public class PlayerEquipment {
 		foreach (EquipmentData.EquipmentEffect effect in levelSetup.equipmentEffects) {
 			if (effect.effectType == EquipmentData.EffectType.DoubleAddition)
 			{
-				atkValue += float.Parse(effect.effectParams[0]);
+				atkValue += float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture);
 			}
 		}
 		return atkValue;
@@ -190,7 +191,7 @@ public class PlayerEquipment {
 		foreach (EquipmentData.EquipmentEffect effect in levelSetup.equipmentEffects) {
 			if (effect.effectType == EquipmentData.EffectType.MoneyAddition)
 			{
-				atkValue += float.Parse(effect.effectParams[0]);
+				atkValue += float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture);
 			}
 		}
 		return atkValue;
@@ -220,7 +221,7 @@ public class PlayerEquipment {
 			{
 				if(cBuffType.ToString() == effect.effectParams[0])
 				{
-					fAdd += float.Parse(effect.effectParams[1]);
+					fAdd += float.Parse(effect.effectParams[1], CultureInfo.InvariantCulture);
 				}
 			}
 		}
@@ -245,7 +246,7 @@ public class PlayerEquipment {
 		foreach (EquipmentData.EquipmentEffect effect in levelSetup.equipmentEffects) {
 			if (effect.effectType == EquipmentData.EffectType.EnhanceCriticalDmg)
 			{
-				criticalValue += float.Parse(effect.effectParams[0]);
+				criticalValue += float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture);
 			}
 		}
 		return criticalValue;

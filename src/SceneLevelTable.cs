@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Stage table keyed by LevelID.
@@ -36,8 +37,8 @@ public class SceneLevelTable : CSVTable {
 			sceneLevelData.LevelID = int.Parse(dataStrs[0]);
 			sceneLevelData.levelSpawnData = MonoSinglton<GameConfigMgr>.Instance.FindSpawnData(dataStrs[1]);
 			sceneLevelData.isBossLevel = bool.Parse(dataStrs[2]);
-			sceneLevelData.sceneLevelMulti = float.Parse(dataStrs[3]);
-			sceneLevelData.RewardMoney = double.Parse(dataStrs[4]);
+			sceneLevelData.sceneLevelMulti = float.Parse(dataStrs[3], CultureInfo.InvariantCulture);
+			sceneLevelData.RewardMoney = double.Parse(dataStrs[4], CultureInfo.InvariantCulture);
 			sceneLevelData.DropUid = dataStrs[5];
 
 			// A duplicate LevelID throws here.

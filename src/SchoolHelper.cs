@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class SchoolHelper
@@ -54,7 +55,7 @@ public class SchoolHelper
         {
             if (effect.effectType == EquipmentData.EffectType.AtkAddition)
             {
-                result += float.Parse(effect.effectParams[0]);
+                result += float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture);
             }
         }
         return result;
@@ -67,7 +68,7 @@ public class SchoolHelper
         {
             if (effect.effectType == EquipmentData.EffectType.HpAddition)
             {
-                result += float.Parse(effect.effectParams[0]);
+                result += float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture);
             }
         }
         return result;
@@ -83,7 +84,7 @@ public class SchoolHelper
         {
             if (effect.effectType == EquipmentData.EffectType.EnhanceSkillAtk && effect.effectParams[0]==param)
             {
-                result += float.Parse(effect.effectParams[1]);
+                result += float.Parse(effect.effectParams[1], CultureInfo.InvariantCulture);
             }
         }
         return result;
@@ -97,7 +98,7 @@ public class SchoolHelper
         {
             if (effect.effectType == EquipmentData.EffectType.EnhanceSkillHp && effect.effectParams[0] == param)
             {
-                result += float.Parse(effect.effectParams[1]);
+                result += float.Parse(effect.effectParams[1], CultureInfo.InvariantCulture);
             }
         }
         return result;

@@ -450,7 +450,9 @@ public class SchoolManager : MonoSinglton<SchoolManager>
     //招募按钮
     private void OnRecruitButtonDown(DiscipleStaticData data, DiscipleSavaData saveData)
     {
-        // The state is saved before the refresh so the redrawn panel reads the new state.
+        // The fame is spent and the state saved before the refresh, so the redrawn panel reads the
+        // new state.
+        GameManager.Instance.GetAdditionData().schoolData.totalExp -= data.recruitExp;
         saveData.state = (int)DiscipleState.Disciple_Free;
         GameManager.Instance.Save();
         RefreshDisciplePanel();

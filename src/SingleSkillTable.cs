@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Parses one skill's per-star rows into SingleSkillData.
@@ -30,9 +31,9 @@ public class SingleSkillTable : CSVTable {
 
 			singleSkillData.needMat = int.Parse(dataStrs[2]);
 
-			singleSkillData.BaseHealth = double.Parse(dataStrs[3]);
+			singleSkillData.BaseHealth = double.Parse(dataStrs[3], CultureInfo.InvariantCulture);
 
-			singleSkillData.BaseAttack = double.Parse(dataStrs[4]);
+			singleSkillData.BaseAttack = double.Parse(dataStrs[4], CultureInfo.InvariantCulture);
 
 			BuffData buffData = new BuffData();
 			string strBuffType = dataStrs[5];
@@ -53,7 +54,7 @@ public class SingleSkillTable : CSVTable {
 					buffData.buffParams = new float[strArr.Length];
 					for(int j=0;j<strArr.Length;j++)
 					{
-						buffData.buffParams[j] = float.Parse(strArr[j]);
+						buffData.buffParams[j] = float.Parse(strArr[j], CultureInfo.InvariantCulture);
 					}
 				}				
 			}
@@ -61,7 +62,7 @@ public class SingleSkillTable : CSVTable {
 			// Rows without an eighth column default to a 1.0 offline bonus.
 			if(dataStrs.Length > 7)
 			{
-				singleSkillData.offlineBonus = double.Parse(dataStrs[7]);
+				singleSkillData.offlineBonus = double.Parse(dataStrs[7], CultureInfo.InvariantCulture);
 			}
 			else
 			{

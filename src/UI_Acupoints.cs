@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
@@ -456,11 +457,11 @@ public class UI_Acupoints : UIBase
                 return "双倍攻击持续时间翻倍";
             case AcupointsData.EffectType.D_AtkMulti:
                 // effectParams[0] must parse as a float, or this throws.
-                return string.Format("双倍攻击效果加强为{0}倍", float.Parse(data.effectData.effectParams[0]));
+                return string.Format("双倍攻击效果加强为{0}倍", float.Parse(data.effectData.effectParams[0], CultureInfo.InvariantCulture));
             case AcupointsData.EffectType.D_BonusDuration:
                 return "双倍收益持续时间翻倍";
             case AcupointsData.EffectType.D_BonusMulti:
-                return string.Format("双倍收益效果加强为{0}倍", float.Parse(data.effectData.effectParams[0]));
+                return string.Format("双倍收益效果加强为{0}倍", float.Parse(data.effectData.effectParams[0], CultureInfo.InvariantCulture));
             case AcupointsData.EffectType.GainAcuEnhance:
                 return "打坐效果加强";
             case AcupointsData.EffectType.TreasureAddition:

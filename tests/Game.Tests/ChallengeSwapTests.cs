@@ -57,8 +57,9 @@ public class ChallengeSwapTests : IDisposable
     }
 
     [Fact]
-    public void HalfTheRunsDropOneBlueprintOfAnyTypeWithTheQualityOddsOfTheTierOfTheClearedMaps()
+    public void ARunDropsOneBlueprintOfAnyTypeAtItsTiersRateWithTheQualityOddsOfTheTierOfTheClearedMaps()
     {
+        var rates = MonoSinglton<GameConfigMgr>.Instance.gameConfig.ChallengeAsset.blueprintDrops;
         var tiers = new[]
         {
             (new[] { 6, 0 }, new Dictionary<QualityLevel, double> { { QualityLevel.White, 0.6 }, { QualityLevel.Superior, 0.3 }, { QualityLevel.Rare, 0.1 } }),
@@ -67,9 +68,12 @@ public class ChallengeSwapTests : IDisposable
         foreach (var (results, odds) in tiers)
         {
             data.challengeResult = results.ToList();
-            var drops = Enumerable.Range(0, 3000).Select(i => Collect(0, 2)).Where(r => r.printCount > 0).ToList();
+            rates.ForEach(tier => tier.dropRate = 0.2f);
+            List<ChallengeSwapManager.SwapResult> drops;
+            try { drops = Enumerable.Range(0, 10000).Select(i => Collect(0, 2)).Where(r => r.printCount > 0).ToList(); }
+            finally { rates.ForEach(tier => tier.dropRate = 0.5f); }
             Assert.All(drops, r => Assert.Equal(1, r.printCount));
-            Assert.InRange(drops.Count, 1350, 1650);
+            Assert.InRange(drops.Count, 1800, 2200);
             Assert.Equal(4, drops.Select(r => r.equipmentTpye).Distinct().Count());
             Assert.Subset(odds.Keys.ToHashSet(), drops.Select(r => r.qualityLevel).ToHashSet());
             foreach (var q in odds)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -45,5 +46,20 @@ public class DataSetTests
         foreach (DailyMissionType type in Enum.GetValues(typeof(DailyMissionType)))
             Assert.True(mgr.dailyMissionTable.dailyMissionConfigs.ContainsKey(type));
         Assert.Equal(5, mgr.activeRewardTable.activeRewards.Count);
+    }
+
+    [Fact]
+    public void TablesAndEffectParametersReadTheirFractionsAlikeOnADeviceThatWritesADecimalComma()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var table = new SingleSkillTable();
+            Singlton<CSVTableManager>.Instance.LoadTableDirectly(Resources.Load<TextAsset>("Config/SkillStar/SkillC13").text, table);
+            Assert.Equal(0.05f, table.GetSingelSkillDatas()[0].buffData.buffParams[0]);
+            Assert.Equal(2.5f, new PlayerAcupoint(1, MonoSinglton<GameConfigMgr>.Instance.FindAcupointsData(1).acupoints.Count - 1).GetAtkMulti());
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 }

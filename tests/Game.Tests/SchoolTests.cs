@@ -101,15 +101,15 @@ public class SchoolTests
     }
 
     [Fact]
-    public void RecruitingNeedsTheFameWithoutSpendingItAndUpgradingSpendsLevelTimesExperience()
+    public void RecruitingSpendsTheFameAndUpgradingSpendsLevelTimesExperience()
     {
-        // Fame 100 recruits the second disciple (100), not the third (300); the first, level 2 with 120 experience,
+        // Fame 100 pays for the second disciple (100), then not for the third (300); the first, level 2 with 120 experience,
         // pays 2 x 50 for level 3, where his attack skill starts to count, and cannot pay the next 150.
         using (var run = Player(26, School(100, new object[0], Disciple(2, 120, 1), Disciple(1, 0, 0), Disciple(1, 0, 0), Disciple(1, 0, 0))))
         {
             string output = run.Play("tap SchoolButton", "wait 1", "tap Recruit_btn", "wait 1", "tap Recruit_btn", "wait 1", "tap Upgrade_btn", "wait 1", "tap Upgrade_btn", "wait 1");
             var school = Saved(run);
-            Assert.Equal(100, (int)school["totalExp"]);
+            Assert.Equal(0, (int)school["totalExp"]);
             Assert.Equal("[{\"level\":3,\"exp\":20,\"state\":1},{\"level\":1,\"exp\":0,\"state\":1},{\"level\":1,\"exp\":0,\"state\":0},{\"level\":1,\"exp\":0,\"state\":0}]",
                 school["discipleSavaData"].ToJsonString());
             Assert.Contains("School Add effect => AtkAddition = 0.05", output);

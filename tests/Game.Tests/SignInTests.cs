@@ -95,15 +95,17 @@ public sealed class SignInTests : IDisposable
         }
     }
 
-    // A new day starts on the first answer after 5 a.m. of a later day; the day's first claim is then allowed again.
+    // A new day starts on the first answer after 5 a.m. of a later day, or of the same day when the last one came before
+    // 5 a.m.; the day's first claim is then allowed again.
     [Theory]
     [InlineData(-2, 12)]
     [InlineData(-1, 23)]
     [InlineData(0, -1)]
+    [InlineData(0, 0)]
     public void ANewDayStartsPastFiveInTheMorning(int days, int hour)
     {
         DateTime now = ServerNow;
-        bool newDay = days < -1 || days == -1 && now.Hour >= 5;
+        bool newDay = days < -1 || (days == -1 || hour == 0) && now.Hour >= 5;
         using (var run = Player(Played, DailyMissionTests.Level46, DailyMissionTests.Max46, DailyMissionTests.Strong, "getSignRewardDay=0",
             "dayOfYear=" + now.AddDays(days).DayOfYear, "hourOfDay=" + (hour < 0 ? now.Hour : hour)))
         {
