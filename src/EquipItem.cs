@@ -26,8 +26,9 @@ public class EquipItem : MonoBehaviour
     public Text levelText;
     private void OnEnable()
     {
-        // Added on every enable and never removed, so after re-enables one press opens the detail
-        // panel more than once.
+        // Removed before it is added again, so after re-enables one press still opens the detail
+        // panel once.
+        BgQuality.onClick.RemoveListener(showDetail);
         BgQuality.onClick.AddListener(showDetail);
     }
     public void SetupEquip(PlayerEquipment equipment,bool isSuit = false,bool resetPos = true)

@@ -22,8 +22,8 @@ public class UI_Caricature : UIBase {
    
 
     public void Resize() {
-        // Guard so scale and position are multiplied only once per instance, even across several
-        // comics.
+        // Guard so scale and position are multiplied only once per comic's panels; SetCaricature
+        // clears it when it destroys the old comic.
         if (resized) {
             return;
         }
@@ -43,6 +43,7 @@ public class UI_Caricature : UIBase {
             // Immediate destroy so the old comic's panels are gone before the new one is built
             // this frame.
             DestroyImmediate(Caricature.gameObject);
+            resized = false;
         }
 
         // A null config entry closes the screen at once instead of playing.

@@ -97,6 +97,9 @@ public class UI_DailyMission : UIBase
                                 ironNumText.text = MonoSinglton<GameManager>.Instance.GetAdditionData().equipMat.ToString();
                             });
                     }
+                    // Disabled at once, so taps during the fly-in start no other effect; the
+                    // callback's refresh sets it again.
+                    activeRewards[index].interactable = false;
                 }
 
                 else

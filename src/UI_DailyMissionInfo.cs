@@ -57,14 +57,15 @@ public class UI_DailyMissionInfo : MonoBehaviour
         
         GetButton.image.sprite = missionFinished ? canGetSprite : cantGetSprite;
         onGetBg.SetActive(false);
+        GetButton.gameObject.SetActive(true);
 
         state = missionFinished ? State.CanGet : State.Unfinish;
         
         if (dmd.state == 2)
         {
             state = State.Got;
-            // A claimed row hides the button; a reused row later refreshed to another state does
-            // not re-show it here.
+            // A claimed row hides the button; a reused row later refreshed to another state shows
+            // it again above.
             GetButton.gameObject.SetActive(false);
             onGetBg.SetActive(true);
         }

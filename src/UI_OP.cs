@@ -83,6 +83,12 @@ public class UI_OP : UIBase
                 MaskButton.interactable = true;
                 MonoSinglton<TimerManager>.Instance.ApplyTimer(2f, () =>
                 {
+                    // A tap since then turned the mask off and set its own finish instead of this
+                    // one.
+                    if (!MaskButton.interactable)
+                    {
+                        return;
+                    }
                     MonoSinglton<GameManager>.Instance.GetPlayerData().opLoaded = 1;
                     MonoSinglton<GameManager>.Instance.Save();
                     onFinish();

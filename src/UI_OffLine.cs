@@ -38,14 +38,16 @@ public class UI_OffLine : UIBase
             UI_Tips.ShowTips("今日视频已经看完啦", 0, 1.5f, false);
             return;
         }
-        // The buttons stay locked even if the ad does not complete; OnView is what re-enables
-        // them.
+        // The buttons stay locked while the ad plays; an ad that does not complete unlocks them
+        // again.
         getButton.interactable = false;
         doubleGetButton.interactable = false;
         GDTAD.ADFinishCallBack = (bool adComplete) => 
         {
             if (!adComplete)
             {
+                getButton.interactable = true;
+                doubleGetButton.interactable = true;
                 return;
             }
             var uiMain = MonoSinglton<UIMgr>.Instance.FindUI<UI_Main>("UI_Main");

@@ -625,9 +625,9 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
     {
         if (delayShow)
         {
-            // Dividing by timeScale keeps the delay in real seconds while the game runs slower or
-            // faster; this assumes timeScale is never zero.
-            showDelayTimer += Time.deltaTime / Time.timeScale;
+            // Unscaled time keeps the delay in real seconds while the game runs slower or faster,
+            // or is stopped with a timeScale of zero.
+            showDelayTimer += Time.unscaledDeltaTime;
             if (showDelayTimer >= showDelayTime)
             {
 

@@ -34,6 +34,8 @@ public class UI_SkillDetailDes : MonoBehaviour
         if (toward == 0)
         {
             Desbg.sprite = normalSprite;
+            // Undoes the mirroring from toward 2, as toward 1 does.
+            Desbg.rectTransform.localScale = Vector3.one;
         }
         else if (toward == 1)
         {

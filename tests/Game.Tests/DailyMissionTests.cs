@@ -26,14 +26,14 @@ public class DailyMissionTests
             Level46, Max46, Strong, "dayOfYear=347"))
         {
             string output = run.Play("wait 30", "tap DailyMissionButton", "look", "tap GetButton#1", "wait 2", "tap GetButton#1", "wait 2",
-                "tap Reward40", "look", "tap Reward20", "wait 2", "tap Reward20", "tap SoundSwitch", "tap BgmSwitch", "look");
+                "tap Reward40", "look", "tap Reward20", "tap Reward20", "wait 2", "tap Reward20", "tap SoundSwitch", "tap BgmSwitch", "look");
             Assert.DoesNotContain("Exception", output);
             string screen = output.Split("> look")[1];
             Assert.Contains("通过10关 (10/10)", screen);
             Assert.Contains("领取", screen);
             Assert.DoesNotContain("BlockButton", screen);
             Assert.Contains("活跃度不够", output.Split("> look")[2]);
-            Assert.Contains("? Reward20 is not interactable", output);
+            Assert.Equal(2, output.Split("? Reward20 is not interactable").Length - 1);
             Assert.Contains("coinNumText \"20\"", output.Split("> look")[3]);
 
             var fix = SavedPlayer.Read(run, "fixSaveDataPart1.json");
