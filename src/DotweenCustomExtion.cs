@@ -54,7 +54,7 @@ public static class DotweenCustomExtion
             seq.PlayForward();
         }catch (System.Exception e)
         {
-            System.Console.WriteLine(e);
+            Debug.LogError(e);
         }
     }
 

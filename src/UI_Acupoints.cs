@@ -125,7 +125,7 @@ public class UI_Acupoints : UIBase
             TotalText.text = toTalStr;
 
             // The glow sits above the overview, so it is hidden while the overview is open and
-            // shown again on close.
+            // shown again on close when the meditation tab is open.
             if(inAcupoint_effect.gameObject.activeSelf)
                 inAcupoint_effect.gameObject.SetActive(false);
         });
@@ -133,7 +133,7 @@ public class UI_Acupoints : UIBase
         CloseTotalButton.onClick.AddListener(delegate 
         {
             TotalPanel.gameObject.SetActive(false);
-            inAcupoint_effect.gameObject.SetActive(true);
+            inAcupoint_effect.gameObject.SetActive(GainPowerPanel.gameObject.activeSelf);
         });
     }
 
@@ -188,9 +188,10 @@ public class UI_Acupoints : UIBase
         AcupowerText.text = MonoSinglton<GameManager>.Instance.GetAdditionData().acuPower.ToString("0");
 
         SelectGainPowerPanel();
-        // These listeners are added again on every OnView, so after n views one tap runs the
-        // handler n times.
+        // Removed before adding, since OnView runs on every view, so one tap runs each handler once.
+        GainPowerButton.onClick.RemoveListener(SelectGainPowerPanel);
         GainPowerButton.onClick.AddListener(SelectGainPowerPanel);
+        GainAcuButton.onClick.RemoveListener(SelectAcuPanel);
         GainAcuButton.onClick.AddListener(SelectAcuPanel);
 
         DoGainPowerButton.gameObject.SetActive(!MonoSinglton<GameManager>.Instance.GetAdditionData().inGainAcuPower);

@@ -23,7 +23,10 @@ public class UI_BlockingGuide : UIBase
         MonoSinglton<GameManager>.Instance.PauseBattle();
         ui_main = MonoSinglton<UIMgr>.Instance.FindUI<UI_Main>("UI_Main");
 
-        // A copy on this panel takes the press above the overlay; the real button stays below.
+        // A copy on this panel takes the press above the overlay; the real button stays below. The
+        // copy of an earlier showing is dropped first.
+        if (blockButton != null)
+            Destroy(blockButton.gameObject);
         blockButton = Instantiate(ui_main.BlockButton.gameObject, transform).GetComponent<Button>();
         blockButton.transform.position = ui_main.BlockButton.transform.position;
 

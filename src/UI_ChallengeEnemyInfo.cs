@@ -214,6 +214,7 @@ public class UI_ChallengeEnemyInfo : MonoBehaviour {
     }
 
     public void ShowInfo() {
+        GetComponent<RectTransform>().DOKill();
         GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -47.5f);
     }
 }

@@ -227,6 +227,8 @@ public class UI_ChallengeManager : UIBase
             _challengeItem = _challenge.ChallengeItems[index];
             ChallengeGroup.GetChild(index).GetComponent<Button>().onClick.AddListener(() =>
             {
+                if (_challenge.challengeTips == null || _challenge.challengeTips.Count <= index)
+                    return;
                 ChallengePop.SetActive(true);
                 ChallengePop.GetComponentInChildren<Text>().text = _challenge.challengeTips[index];
             });

@@ -14,6 +14,10 @@ public class UI_FadeText : MonoBehaviour
 
     public void Show(float duration, Action onFinish)
     {
+        // A fade still running is killed with its callbacks, so an earlier hide cannot deactivate
+        // this showing.
+        imageBg.DOKill();
+        fadeText.DOKill();
         gameObject.SetActive(true);
 
         Color tempBgColor = imageBg.color;

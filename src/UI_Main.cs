@@ -388,12 +388,12 @@ public class UI_Main : UIBase
 
     public void ShowOverlay(System.Action CB)
     {
-        overlayMask.DOColor(new Color(overlayMask.color.r, overlayMask.color.r,overlayMask.color.r, 1f), 0.3f).SetUpdate(true).SetLoops(1, LoopType.Yoyo);
+        overlayMask.DOColor(new Color(overlayMask.color.r, overlayMask.color.g,overlayMask.color.b, 1f), 0.3f).SetUpdate(true).SetLoops(1, LoopType.Yoyo);
         // The mask fades in over 0.3 s and stays for 3 s before fading out, and only then is CB
         // called. Both the tweens and the timer ignore timeScale.
         MonoSinglton<TimerManager>.Instance.ApplyTimer(3f, () =>
         {
-            overlayMask.DOColor(new Color(overlayMask.color.r, overlayMask.color.r, overlayMask.color.r, 0f), 0.3f).SetUpdate(true).SetLoops(1, LoopType.Yoyo).OnComplete(() =>
+            overlayMask.DOColor(new Color(overlayMask.color.r, overlayMask.color.g, overlayMask.color.b, 0f), 0.3f).SetUpdate(true).SetLoops(1, LoopType.Yoyo).OnComplete(() =>
             {
                 CB();
             });

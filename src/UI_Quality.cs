@@ -32,12 +32,14 @@ public class UI_Quality : UIBase
         {
             MonoSinglton<UIMgr>.Instance.OpenUI<UI_Quality>(nameof(UI_Quality));
             lvUpEffect.gameObject.SetActive(true);
-            // Blocks purchases for 1.5 seconds so the effect can play.
+            // Blocks purchases for 1.5 seconds so the effect can play, then gives the button back
+            // the state the refreshed view set.
             inLevelUpCD = true;
+            bool canBuy = buttonBuyLevelUp.interactable;
             buttonBuyLevelUp.interactable = false;
             MonoSinglton<TimerManager>.Instance.ApplyTimer(1.5f, () =>
             {
-                buttonBuyLevelUp.interactable = true;
+                buttonBuyLevelUp.interactable = canBuy;
                 inLevelUpCD = false;
             }, true);
         }
