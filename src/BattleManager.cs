@@ -344,7 +344,7 @@ public class BattleManager : MonoSinglton<BattleManager>
         // The enemy spawns MaxSpawnDistance behind its own forward direction from the player. It
         // then runs forward by the gap to MinSpawnDistance, so it ends MinSpawnDistance away. With
         // max 10 and min 3 it starts 10 away and runs 7.
-        enemyObject.transform.position = playerCtl.transform.position + -MonoSinglton<SpawnManager>.Instance.MaxSpawnDistance * enemy.CForward;
+        enemyObject.transform.position = playerCtl.transform.position - MonoSinglton<SpawnManager>.Instance.MaxSpawnDistance * enemy.CForward;
         enemy.RunForwardDistance(MonoSinglton<SpawnManager>.Instance.MaxSpawnDistance - MonoSinglton<SpawnManager>.Instance.MinSpawnDistance);
         enemy.SetAlpha(1);
         InitEnemyData(enemy, enemyData);

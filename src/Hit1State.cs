@@ -36,7 +36,7 @@ public class CommonHit1State : CAnimaState
         CControler controler = (CControler)fsm.customData;
         
         // The knockback target is fixed once on entry, so later turns do not change its direction.
-        targetPos = controler.transform.position + -controler.CForward * controler.hitDistance;
+        targetPos = controler.transform.position - controler.CForward * controler.hitDistance;
     }
 
 
@@ -100,7 +100,7 @@ public class CommonHit2State : CAnimaState
         base.Enter(fsm);
         CControler controler = (CControler)fsm.customData;
 
-        targetPos = controler.transform.position + -controler.CForward * controler.hitDistance;
+        targetPos = controler.transform.position - controler.CForward * controler.hitDistance;
     }
 
 
@@ -162,7 +162,7 @@ public class CommonHit3State : CAnimaState
         base.Enter(fsm);
         CControler controler = (CControler)fsm.customData;
 
-        targetPos = controler.transform.position + -controler.CForward * controler.hitDistance;
+        targetPos = controler.transform.position - controler.CForward * controler.hitDistance;
     }
 
 
@@ -224,7 +224,7 @@ public class CommonHit4State : CAnimaState
         base.Enter(fsm);
         CControler controler = (CControler)fsm.customData;
 
-        targetPos = controler.transform.position + -controler.CForward * controler.hitDistance;
+        targetPos = controler.transform.position - controler.CForward * controler.hitDistance;
     }
 
 
