@@ -766,10 +766,10 @@ public class CControler : MonoBehaviour
         // Must be non-kinematic, or the force is ignored.
         rigi.isKinematic = false;
         rigi.AddForce(flow_init_Speed, ForceMode.VelocityChange);
-        var v1 = Mathf.Abs((rigi.velocity.y + flow_init_Speed.y));
+        var v1 = Mathf.Abs(rigi.velocity.y + flow_init_Speed.y);
         var g = Mathf.Abs(Physics.gravity.y);
         curFloatParam.upTime = v1 / g;
-        var h = (v1) * curFloatParam.upTime - 0.5f * g * curFloatParam.upTime * curFloatParam.upTime;
+        var h = v1 * curFloatParam.upTime - 0.5f * g * curFloatParam.upTime * curFloatParam.upTime;
         curFloatParam.downTime = Mathf.Sqrt(2 * h / g);
         characterFSM.SwitchState<FloatStartState>();
     }
@@ -781,10 +781,10 @@ public class CControler : MonoBehaviour
         Debug.Log(flow_init_Speed);
         rigi.isKinematic = false;
         rigi.AddForce(flow_init_Speed, ForceMode.VelocityChange);
-        var v1 = Mathf.Abs((rigi.velocity.y + flow_init_Speed.y));
+        var v1 = Mathf.Abs(rigi.velocity.y + flow_init_Speed.y);
         var g = Mathf.Abs(Physics.gravity.y);
         curFloatParam.upTime = v1 / g;
-        var h = (v1) * curFloatParam.upTime - 0.5f * g * curFloatParam.upTime * curFloatParam.upTime;
+        var h = v1 * curFloatParam.upTime - 0.5f * g * curFloatParam.upTime * curFloatParam.upTime;
         curFloatParam.downTime = Mathf.Sqrt(2 * h / g);
         SwitchState(stateName);
     }
