@@ -16,13 +16,13 @@ public class CAttackState : CAnimaState
  
         //判定治疗
         float healEquipMulti = (cctrl.cEquipment == null)?1:cctrl.cEquipment.GetHealAddtion();
-        double addHpA = cctrl.cBuffer.CalculateHeal(cctrl.Status) * healEquipMulti;
-        if (addHpA > 0)
+        double heal = cctrl.cBuffer.CalculateHeal(cctrl.Status) * healEquipMulti;
+        if (heal > 0)
         {
-            string healText = BuffHelper.GetBuffName(CBuffType.huifu) + "+" + Utils.GetNumberString(addHpA, "0.00");
+            string healText = BuffHelper.GetBuffName(CBuffType.huifu) + "+" + Utils.GetNumberString(heal, "0.00");
             BuffHelper.ShowBuffText(healText, CBuffType.huifu, cctrl);
             BuffHelper.ShowHealEffect(cctrl);
-            MonoSinglton <BattleManager>.Instance.Recover(cctrl, addHpA);
+            MonoSinglton <BattleManager>.Instance.Recover(cctrl, heal);
         }
 
         //蓄力积蓄
