@@ -1170,9 +1170,9 @@ public class BattleManager : MonoSinglton<BattleManager>
 
         for(int i = 0; i < count; i++)
         {
-            Vector3 testPosition = Camera.main.WorldToScreenPoint(enemyGo.transform.position);
+            Vector3 screenPosition = Camera.main.WorldToScreenPoint(enemyGo.transform.position);
             Vector2 localPostion;
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(GameObject.Find("UI").GetComponent<RectTransform>(), testPosition, GameObject.Find("UICamera").GetComponent<Camera>(), out localPostion);
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(GameObject.Find("UI").GetComponent<RectTransform>(), screenPosition, GameObject.Find("UICamera").GetComponent<Camera>(), out localPostion);
             GameObject effect = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Effect/PowerOrbSmallYellow"));
             // The orbs are parented under the DieEffect object and placed in UI space. A boss
             // gives 5 orbs and a small enemy 3, each tilted at random 45 to 135 degrees either
