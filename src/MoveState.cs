@@ -10,7 +10,6 @@ public class ToghterMoveState : CAnimaState
     public override void Enter(FSMCore fsm)
     {
         base.Enter(fsm);
-        CControler controler = (CControler)fsm.customData;
     }
 
     public override void Stay(FSMCore fsm, float timeHeap)
