@@ -11,8 +11,7 @@ public class CControler : MonoBehaviour
     #region  模型加载
     public void LoadModel(string modelPath)
     {
-        GameObject temp = Resources.Load<GameObject>(modelPath);
-        LoadModel(temp);
+        LoadModel(Resources.Load<GameObject>(modelPath));
     }
     /// <summary>
     /// The model is parented at local zero. Its first child is taken as the root bone, which
