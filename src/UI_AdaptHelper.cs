@@ -10,7 +10,7 @@ public class UI_AdaptHelper : MonoBehaviour
         {
             // Scales with canvas width against a 750 base; a 1080-wide canvas gives 1.44 for both
             // size and position.
-            float scale = (float)MonoSinglton<UIMgr>.Instance.canvasWidth / 750f;
+            float scale = MonoSinglton<UIMgr>.Instance.canvasWidth / 750f;
             rect.localScale *= scale;
             rect.anchoredPosition *= scale;
         }

@@ -9,7 +9,7 @@ public class UI_AdaptHelper1 : MonoBehaviour
         foreach (var rect in rects)
         {
             // Scales with canvas height against a 1334 base; a 1920-high canvas gives about 1.44.
-            float scale = (float)MonoSinglton<UIMgr>.Instance.canvasHeigth / 1334;
+            float scale = MonoSinglton<UIMgr>.Instance.canvasHeigth / 1334;
             rect.localScale *= scale;
             rect.anchoredPosition *= scale;
         }
