@@ -314,10 +314,10 @@ public class UI_Pack : UIBase
     /// Equipment order sorts by type, then higher quality first, then name; quality order puts
     /// quality first and type second.
     /// </summary>
-    private int SortShortage(string s, string s1)
+    private int SortShortage(string a, string b)
     {
-        PlayerEquipment equipment = new PlayerEquipment(s);
-        PlayerEquipment equipment1 = new PlayerEquipment(s1);
+        PlayerEquipment equipment = new PlayerEquipment(a);
+        PlayerEquipment equipment1 = new PlayerEquipment(b);
         if (MonoSinglton<GameManager>.Instance.GetAdditionData().SortType ==
             GameManager.AdditionSaveData.SortTypeEnum.SortByEquip)
         {
@@ -398,9 +398,9 @@ public class UI_Pack : UIBase
         foreach (var item in Singlton<BlueprintManager>.Instance.blueprintCache)
         {
             var type = item.Key;
-            foreach (var item1 in item.Value)
+            foreach (var qualityEntry in item.Value)
             {
-                var quality = item1.Key;
+                var quality = qualityEntry.Key;
                 var count = Singlton<BlueprintManager>.Instance.GetBlueprintCount(type, quality);
                 // Only type and quality pairs the player still owns get a card.
                 if (count > 0)
