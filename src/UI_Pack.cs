@@ -287,8 +287,8 @@ public class UI_Pack : UIBase
         // and spacing (670 - 545) / 4 = 31.25. A canvas under 340 wide gives one column and a
         // division by zero.
         int group = (int)((MonoSinglton<UIMgr>.Instance.canvasWidth - 80) / 130);
-        float width = (MonoSinglton<UIMgr>.Instance.canvasWidth - 80 - 109 * group) / (group - 1);
-        PackGroup.GetComponent<GridLayoutGroup>().spacing = new Vector2(width, 10);
+        float spacing = (MonoSinglton<UIMgr>.Instance.canvasWidth - 80 - 109 * group) / (group - 1);
+        PackGroup.GetComponent<GridLayoutGroup>().spacing = new Vector2(spacing, 10);
         PackGroup.GetComponent<GridLayoutGroup>().constraintCount = group;
         // Rows are rounded up, e.g. 11 items in 5 columns need 3 rows of 139 units.
         int row = newShortageEquipments.Count % group == 0
@@ -378,9 +378,9 @@ public class UI_Pack : UIBase
 
         // Same column rule as the pack grid, with 20 units of row spacing.
         int group = (int)((MonoSinglton<UIMgr>.Instance.canvasWidth - 80) / 130);
-        float width = (MonoSinglton<UIMgr>.Instance.canvasWidth - 80 - 109 * group) / (group - 1);
+        float spacing = (MonoSinglton<UIMgr>.Instance.canvasWidth - 80 - 109 * group) / (group - 1);
         
-        BlueprintGroup.GetComponent<GridLayoutGroup>().spacing = new Vector2(width, 20);
+        BlueprintGroup.GetComponent<GridLayoutGroup>().spacing = new Vector2(spacing, 20);
         BlueprintGroup.GetComponent<GridLayoutGroup>().constraintCount = group;
         int row = blueprintCount % group == 0
             ? blueprintCount / group
