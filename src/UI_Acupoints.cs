@@ -220,7 +220,7 @@ public class UI_Acupoints : UIBase
         // finished message with the button off.
         if (MonoSinglton<GameManager>.Instance.AllAcupointsUnlock())
         {
-            unlockText.text = string.Format("已打通所有经脉");
+            unlockText.text = "已打通所有经脉";
             unlockText.gameObject.SetActive(true);
             gainPointButton.interactable = false;
         }
@@ -342,10 +342,10 @@ public class UI_Acupoints : UIBase
             // Goes negative once the daily limit is passed, so it is floored to "0" for display.
             RestCountText.text = gainTimesRest > 0 ? gainTimesRest.ToString() : "0";
 
-            var gainAcuPowerA = MonoSinglton<GameConfigMgr>.Instance.gameConfig.GetGainAcuPowerMulti();
-            var count = MonoSinglton<GameConfigMgr>.Instance.gameConfig.GetAcuPowerPerSecond() * MonoSinglton<GameConfigMgr>.Instance.gameConfig.GainAcuOnceDuration;
+            var gainAcuPowerMulti = MonoSinglton<GameConfigMgr>.Instance.gameConfig.GetGainAcuPowerMulti();
+            var oncePower = MonoSinglton<GameConfigMgr>.Instance.gameConfig.GetAcuPowerPerSecond() * MonoSinglton<GameConfigMgr>.Instance.gameConfig.GainAcuOnceDuration;
             // Shown yield is multiplier × rate × duration; for example 1.5 × 2/s × 60 s gives 180.
-            var powerCount = gainAcuPowerA * count;
+            var powerCount = gainAcuPowerMulti * oncePower;
             GainPowerText.text = Math.Round(powerCount).ToString();
 
             DoGainPowerButton.gameObject.SetActive(!MonoSinglton<GameManager>.Instance.GetAdditionData().inGainAcuPower);
