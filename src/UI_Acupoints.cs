@@ -307,12 +307,12 @@ public class UI_Acupoints : UIBase
         PointEffectObject.transform.position = curAcuMap.pointsImage[curPointIndex].transform.position;
 
         // Converts textColor to a hex tag for rich text; a red of 1.0 becomes "ff".
-        string textStr = "#" + ((int)(this.textColor.r * 255f)).ToString("x2") + ((int)(this.textColor.g * 255f)).ToString("x2") + ((int)(this.textColor.b * 255f)).ToString("x2");
+        string textColorHex = "#" + ((int)(this.textColor.r * 255f)).ToString("x2") + ((int)(this.textColor.g * 255f)).ToString("x2") + ((int)(this.textColor.b * 255f)).ToString("x2");
 
         var acupoint = curAcupointsData.acupoints[curPointIndex < 0 ? 0 : curPointIndex];
         pointNameText.text = acupoint.acupName;
-        pointAtkText.text = string.Format("{0}%   <color={1}>+{2}</color>", (MonoSinglton<BattleManager>.Instance.playerCtl.Status.acupoint_atk_addtion * 100f).ToString("0"), textStr, acupoint.atkAddtion * 100f + "%");
-        pointHpText.text = string.Format("{0}%   <color={1}>+{2}</color>", (MonoSinglton<BattleManager>.Instance.playerCtl.Status.acupoint_hp_addtion * 100f).ToString("0"), textStr, acupoint.hpAddtion * 100f + "%");
+        pointAtkText.text = string.Format("{0}%   <color={1}>+{2}</color>", (MonoSinglton<BattleManager>.Instance.playerCtl.Status.acupoint_atk_addtion * 100f).ToString("0"), textColorHex, acupoint.atkAddtion * 100f + "%");
+        pointHpText.text = string.Format("{0}%   <color={1}>+{2}</color>", (MonoSinglton<BattleManager>.Instance.playerCtl.Status.acupoint_hp_addtion * 100f).ToString("0"), textColorHex, acupoint.hpAddtion * 100f + "%");
         needPowerText.text = MonoSinglton<GameManager>.Instance.GetAdditionData().acuPower.ToString("0") + "/" + acupoint.needMat.ToString();
         if (MonoSinglton<GameManager>.Instance.GetAdditionData().acuPower < acupoint.needMat)
         {
