@@ -296,8 +296,8 @@ public class UI_EquipDetail : UIBase
     public void DestroyEquip()///////销毁
     {
         int matCount = 0;
-        // Only qualities above White + 1 ask for confirmation; the two lowest destroy immediately.
-        if (_equipment.qualityLevel > QualityLevel.White + 1) //高等级装备
+        // Only qualities above Superior ask for confirmation; the two lowest destroy immediately.
+        if (_equipment.qualityLevel > QualityLevel.Superior) //高等级装备
         {
             DestroyPop.SetActive(true);
             DescText.text = _equipment.qualitySetup.equipmentName + "\n是高等级装备, 是否回收?";  //设置销毁提示
