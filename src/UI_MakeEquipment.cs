@@ -70,8 +70,7 @@ public class UI_MakeEquipment : UIBase
         // The quality enum value is used directly as an index into QualityIcon, so that array must
         // hold one sprite per quality level in enum order.
         BlueIconBg.sprite =MonoSinglton<GameConfigMgr>.Instance.gameConfig.QualityIcon[(int)qualityLevel];
-        var sprite = blueprintData.Icon;
-        BlueIcon.sprite = sprite;
+        BlueIcon.sprite = blueprintData.Icon;
         BlueDesText.text = blueprintData.Description;
 
         // The old entries must be cleared before new ones are added, or makeEquips would keep
@@ -142,8 +141,8 @@ public class UI_MakeEquipment : UIBase
         EquipmentData.QualitySetup qualitySetup = makeEquips[curSelIndex].qualitySetup;
         // The colour tag turns the owned iron green when it covers the cost and red otherwise; for
         // example, 30 owned and 50 needed shows as red "30/50".
-        string sta = MonoSinglton<GameManager>.Instance.GetAdditionData().equipMat >= qualitySetup.gainNeedMat ? "<color=green>" : "<color=red>";
-        needMatText.text = string.Format(sta + "{0}</color>/{1}", MonoSinglton<GameManager>.Instance.GetAdditionData().equipMat, qualitySetup.gainNeedMat);
+        string colorTag = MonoSinglton<GameManager>.Instance.GetAdditionData().equipMat >= qualitySetup.gainNeedMat ? "<color=green>" : "<color=red>";
+        needMatText.text = string.Format(colorTag + "{0}</color>/{1}", MonoSinglton<GameManager>.Instance.GetAdditionData().equipMat, qualitySetup.gainNeedMat);
     }
 
     public void SetPropertity(EquipmentData.LevelSetUp levelSetUp)
