@@ -220,7 +220,7 @@ public class UI_Acupoints : UIBase
         // finished message with the button off.
         if (MonoSinglton<GameManager>.Instance.AllAcupointsUnlock())
         {
-            unlockText.text = string.Format("已打通所有经脉");
+            unlockText.text = "已打通所有经脉";
             unlockText.gameObject.SetActive(true);
             gainPointButton.interactable = false;
         }
@@ -307,12 +307,12 @@ public class UI_Acupoints : UIBase
         PointEffectObject.transform.position = curAcuMap.pointsImage[curPointIndex].transform.position;
 
         // Converts textColor to a hex tag for rich text; a red of 1.0 becomes "ff".
-        string textStr = "#" + ((int)(this.textColor.r * 255f)).ToString("x2") + ((int)(this.textColor.g * 255f)).ToString("x2") + ((int)(this.textColor.b * 255f)).ToString("x2");
+        string textColorHex = "#" + ((int)(this.textColor.r * 255f)).ToString("x2") + ((int)(this.textColor.g * 255f)).ToString("x2") + ((int)(this.textColor.b * 255f)).ToString("x2");
 
         var acupoint = curAcupointsData.acupoints[curPointIndex < 0 ? 0 : curPointIndex];
         pointNameText.text = acupoint.acupName;
-        pointAtkText.text = string.Format("{0}%   <color={1}>+{2}</color>", (MonoSinglton<BattleManager>.Instance.playerCtl.Status.acupoint_atk_addtion * 100f).ToString("0"), textStr, acupoint.atkAddtion * 100f + "%");
-        pointHpText.text = string.Format("{0}%   <color={1}>+{2}</color>", (MonoSinglton<BattleManager>.Instance.playerCtl.Status.acupoint_hp_addtion * 100f).ToString("0"), textStr, acupoint.hpAddtion * 100f + "%");
+        pointAtkText.text = string.Format("{0}%   <color={1}>+{2}</color>", (MonoSinglton<BattleManager>.Instance.playerCtl.Status.acupoint_atk_addtion * 100f).ToString("0"), textColorHex, acupoint.atkAddtion * 100f + "%");
+        pointHpText.text = string.Format("{0}%   <color={1}>+{2}</color>", (MonoSinglton<BattleManager>.Instance.playerCtl.Status.acupoint_hp_addtion * 100f).ToString("0"), textColorHex, acupoint.hpAddtion * 100f + "%");
         needPowerText.text = MonoSinglton<GameManager>.Instance.GetAdditionData().acuPower.ToString("0") + "/" + acupoint.needMat.ToString();
         if (MonoSinglton<GameManager>.Instance.GetAdditionData().acuPower < acupoint.needMat)
         {
@@ -342,10 +342,10 @@ public class UI_Acupoints : UIBase
             // Goes negative once the daily limit is passed, so it is floored to "0" for display.
             RestCountText.text = gainTimesRest > 0 ? gainTimesRest.ToString() : "0";
 
-            var gainAcuPowerA = MonoSinglton<GameConfigMgr>.Instance.gameConfig.GetGainAcuPowerMulti();
-            var count = MonoSinglton<GameConfigMgr>.Instance.gameConfig.GetAcuPowerPerSecond() * MonoSinglton<GameConfigMgr>.Instance.gameConfig.GainAcuOnceDuration;
+            var gainAcuPowerMulti = MonoSinglton<GameConfigMgr>.Instance.gameConfig.GetGainAcuPowerMulti();
+            var oncePower = MonoSinglton<GameConfigMgr>.Instance.gameConfig.GetAcuPowerPerSecond() * MonoSinglton<GameConfigMgr>.Instance.gameConfig.GainAcuOnceDuration;
             // Shown yield is multiplier × rate × duration; for example 1.5 × 2/s × 60 s gives 180.
-            var powerCount = gainAcuPowerA * count;
+            var powerCount = gainAcuPowerMulti * oncePower;
             GainPowerText.text = Math.Round(powerCount).ToString();
 
             DoGainPowerButton.gameObject.SetActive(!MonoSinglton<GameManager>.Instance.GetAdditionData().inGainAcuPower);

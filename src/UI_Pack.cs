@@ -287,8 +287,8 @@ public class UI_Pack : UIBase
         // and spacing (670 - 545) / 4 = 31.25. A canvas under 340 wide gives one column and a
         // division by zero.
         int group = (int)((MonoSinglton<UIMgr>.Instance.canvasWidth - 80) / 130);
-        float width = (MonoSinglton<UIMgr>.Instance.canvasWidth - 80 - 109 * group) / (group - 1);
-        PackGroup.GetComponent<GridLayoutGroup>().spacing = new Vector2(width, 10);
+        float spacing = (MonoSinglton<UIMgr>.Instance.canvasWidth - 80 - 109 * group) / (group - 1);
+        PackGroup.GetComponent<GridLayoutGroup>().spacing = new Vector2(spacing, 10);
         PackGroup.GetComponent<GridLayoutGroup>().constraintCount = group;
         // Rows are rounded up, e.g. 11 items in 5 columns need 3 rows of 139 units.
         int row = newShortageEquipments.Count % group == 0
@@ -314,10 +314,10 @@ public class UI_Pack : UIBase
     /// Equipment order sorts by type, then higher quality first, then name; quality order puts
     /// quality first and type second.
     /// </summary>
-    private int SortShortage(string s, string s1)
+    private int SortShortage(string a, string b)
     {
-        PlayerEquipment equipment = new PlayerEquipment(s);
-        PlayerEquipment equipment1 = new PlayerEquipment(s1);
+        PlayerEquipment equipment = new PlayerEquipment(a);
+        PlayerEquipment equipment1 = new PlayerEquipment(b);
         if (MonoSinglton<GameManager>.Instance.GetAdditionData().SortType ==
             GameManager.AdditionSaveData.SortTypeEnum.SortByEquip)
         {
@@ -378,9 +378,9 @@ public class UI_Pack : UIBase
 
         // Same column rule as the pack grid, with 20 units of row spacing.
         int group = (int)((MonoSinglton<UIMgr>.Instance.canvasWidth - 80) / 130);
-        float width = (MonoSinglton<UIMgr>.Instance.canvasWidth - 80 - 109 * group) / (group - 1);
+        float spacing = (MonoSinglton<UIMgr>.Instance.canvasWidth - 80 - 109 * group) / (group - 1);
         
-        BlueprintGroup.GetComponent<GridLayoutGroup>().spacing = new Vector2(width, 20);
+        BlueprintGroup.GetComponent<GridLayoutGroup>().spacing = new Vector2(spacing, 20);
         BlueprintGroup.GetComponent<GridLayoutGroup>().constraintCount = group;
         int row = blueprintCount % group == 0
             ? blueprintCount / group
@@ -398,9 +398,9 @@ public class UI_Pack : UIBase
         foreach (var item in Singlton<BlueprintManager>.Instance.blueprintCache)
         {
             var type = item.Key;
-            foreach (var item1 in item.Value)
+            foreach (var qualityEntry in item.Value)
             {
-                var quality = item1.Key;
+                var quality = qualityEntry.Key;
                 var count = Singlton<BlueprintManager>.Instance.GetBlueprintCount(type, quality);
                 // Only type and quality pairs the player still owns get a card.
                 if (count > 0)
