@@ -91,9 +91,9 @@ public class UI_ChallengeEnemyInfo : MonoBehaviour {
             for (int i = 0; i < 5; i++) {
                 if (i < EnemyData1.enemySkillList.Count) {
                     var es= EnemyData1.enemySkillList[i];
-                    var ss=MonoSinglton<GameConfigMgr>.Instance.FindSkillData(es.SkillIdentity);
+                    var skillData=MonoSinglton<GameConfigMgr>.Instance.FindSkillData(es.SkillIdentity);
                     Enemy1Skills[i].Find("icon").GetComponent<Image>().sprite = es.SkillIcon;
-                    Enemy1Skills[i].Find("icon/Text").GetComponent<Text>().text = ss.skillTypeName;
+                    Enemy1Skills[i].Find("icon/Text").GetComponent<Text>().text = skillData.skillTypeName;
                     Enemy1Skills[i].gameObject.SetActive(true);
                     var clickButton = Enemy1Skills[i].Find("icon").GetComponent<Button>();
                     // Clear earlier listeners, since slots are reused each time an enemy is
@@ -135,9 +135,9 @@ public class UI_ChallengeEnemyInfo : MonoBehaviour {
                 if (i < EnemyData2.enemySkillList.Count) {
                     
                     var es= EnemyData2.enemySkillList[i];
-                    var ss=MonoSinglton<GameConfigMgr>.Instance.FindSkillData(es.SkillIdentity);
+                    var skillData=MonoSinglton<GameConfigMgr>.Instance.FindSkillData(es.SkillIdentity);
                     Enemy2Skills[i].Find("icon").GetComponent<Image>().sprite = es.SkillIcon;
-                    Enemy2Skills[i].Find("icon/Text").GetComponent<Text>().text = ss.skillTypeName;
+                    Enemy2Skills[i].Find("icon/Text").GetComponent<Text>().text = skillData.skillTypeName;
                     Enemy2Skills[i].gameObject.SetActive(true);
                     var clickButton = Enemy2Skills[i].Find("icon").GetComponent<Button>();
                     clickButton.onClick.RemoveAllListeners();
