@@ -65,23 +65,23 @@ public class UI_ChallengeShortage
     /// </summary>
     public void SwitchShortage(int slot1, int slot2)
     {
-        UI_Skill u1 = null;
-        UI_Skill u2 = null;
+        UI_Skill skill1 = null;
+        UI_Skill skill2 = null;
         if(!isSlotEmpty(slot1))
         {
-            u1 = shortageSkills[slot1];
+            skill1 = shortageSkills[slot1];
             RemoveFromShortage(slot1);
 
         }
         if (!isSlotEmpty(slot2))
         {
-            u2 = shortageSkills[slot2];
+            skill2 = shortageSkills[slot2];
             RemoveFromShortage(slot2);
         }
-        if (u1 != null)
-            AddToShortage(slot2, u1);
-        if (u2 != null)
-            AddToShortage(slot1, u2);
+        if (skill1 != null)
+            AddToShortage(slot2, skill1);
+        if (skill2 != null)
+            AddToShortage(slot1, skill2);
     }
 
     public UI_Skill CreateSkill(SkillGroup groupData, int groupIndex)
