@@ -233,14 +233,14 @@ public class UI_ChallengeMode : UIBase
         if (health > 10000)
         {
             var exponent = 0;
-            var mantissa = Utils.FormatNumber((double)health, ref exponent);
+            var mantissa = Utils.FormatNumber(health, ref exponent);
             exponent = exponent - 1;
             var unit = exponent >= 0 ? MonoSinglton<GameConfigMgr>.Instance.gameConfig.moneyUnit[exponent] : "";
             textHealth.text = "血量: " + Utils.RoundNumberString(mantissa) + unit;
         }
         else
         {
-            textHealth.text = "血量: " + Utils.GetNumberString((double)health, "0");
+            textHealth.text = "血量: " + Utils.GetNumberString(health, "0");
         }
     }
 
