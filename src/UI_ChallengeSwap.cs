@@ -235,7 +235,7 @@ public class UI_ChallengeSwap : MonoBehaviour
         swapRestTimeText.gameObject.SetActive(!isLock);
         SwapButton.image.sprite = isLock ? lockSprite : normalSprite;
         // Turns off the Button component, not just interactable, so a locked press does nothing.
-        SwapButton.enabled = !isLock; ;
+        SwapButton.enabled = !isLock;
 
     }
 
