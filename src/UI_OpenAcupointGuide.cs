@@ -142,7 +142,7 @@ public class UI_OpenAcupointGuide : UIBase
         getButton.gameObject.SetActive(false);
         HideHint();
         // Alpha of 1/255 makes the dim backdrop almost invisible, but the Image still blocks
-        // clicks while the result shows. Step 126 sets it back to 64/255.
+        // clicks while the result shows. onShowPower sets it back to 64/255.
         GetComponent<Image>().color = new Color(0, 0, 0, 1/255f);
         MonoSinglton<TimerManager>.Instance.ApplyTimer(1.0f, onShowPower, true);
     }
