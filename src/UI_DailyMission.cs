@@ -160,14 +160,14 @@ public class UI_DailyMission : UIBase
         {
             missionInfo.SetDailyMission(MonoSinglton<DailyMissionManager>.Instance.GetMissionData(missionInfo.dailyMissionType));
         }
-        ui_DailyMissionInfoList.Sort((b1, b2) =>
+        ui_DailyMissionInfoList.Sort((a, b) =>
             {
-                if (b1.state != b2.state)
+                if (a.state != b.state)
                 {
                     // Higher State values sort earlier, giving CanGet (2), Unfinish (1), Got (0).
                     // Equal states return 0, and List.Sort is not stable, so their relative order
                     // may change.
-                    return (b1.state < b2.state) ? 1 : -1;
+                    return (a.state < b.state) ? 1 : -1;
                 }
 
                 return 0;
