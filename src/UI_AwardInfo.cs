@@ -49,8 +49,8 @@ public class UI_AwardInfo : MonoBehaviour
 
         int discipleCount = saveData.eachMissionInfo[missionListIndex].discipleIndexList.Count;
 
-        int addGoldCount = (int) data.mission[missionIndex].goldCount;
-        int addMatCount = (int) data.mission[missionIndex].matCount;
+        int addGoldCount = data.mission[missionIndex].goldCount;
+        int addMatCount = data.mission[missionIndex].matCount;
 
         for (int i = 0; i < discipleCount; i++)
         {
@@ -186,14 +186,14 @@ public class UI_AwardInfo : MonoBehaviour
         }
         else if (data.mission[missionIndex].itemType == ItemType.Gold)
         {
-            int addGoldCount = (int)data.mission[missionIndex].goldCount;
+            int addGoldCount = data.mission[missionIndex].goldCount;
             
             MonoSinglton<GameManager>.Instance.GainCoin(addGoldCount,CoinSourceType.schoolTask);
 
         }
         else if (data.mission[missionIndex].itemType == ItemType.Mat)
         {
-            int addMatCount = (int)data.mission[missionIndex].matCount;
+            int addMatCount = data.mission[missionIndex].matCount;
             
             MonoSinglton<GameManager>.Instance.GainEquipMat(addMatCount,EquipMatSourceType.schoolTask);
         }

@@ -50,7 +50,7 @@ public class UI_Lv: UIBase
 	void Update(){
 		// Updated every frame from the exp ratio. If GetCurUpExp returns 0, the float division
 		// yields Infinity or NaN.
-		expFillImage.fillAmount = (float)MonoSinglton<GameManager>.Instance.GetCurExp() / MonoSinglton<GameManager>.Instance.GetCurUpExp();
+		expFillImage.fillAmount = MonoSinglton<GameManager>.Instance.GetCurExp() / MonoSinglton<GameManager>.Instance.GetCurUpExp();
 		// interactable is only written when it changes.
 		if(MonoSinglton<GameManager>.Instance.GetCanLvUp() != lvupButton.interactable){
 			lvupButton.interactable = MonoSinglton<GameManager>.Instance.GetCanLvUp();

@@ -31,7 +31,7 @@ public class UI_OP : UIBase
         {
             // Layout was authored for a 750-wide canvas; e.g. a 1080-wide canvas gives a ratio of
             // 1.44 for both scale and position.
-            resizeRatio = (float)MonoSinglton<UIMgr>.Instance.canvasWidth / 750f;
+            resizeRatio = MonoSinglton<UIMgr>.Instance.canvasWidth / 750f;
             var scale = item.rectTransform.localScale;
             item.rectTransform.localScale = resizeRatio * scale;
             item.rectTransform.anchoredPosition = resizeRatio * item.rectTransform.anchoredPosition;
