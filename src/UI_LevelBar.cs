@@ -113,15 +113,15 @@ public class UI_LevelBar : MonoBehaviour
         {
             // 100 matches the fixed item spacing used in InitLevels and onScrollEnd; the Space
             // field is not used here.
-            var startPos = new Vector2(lvIconImage.rectTransform.anchoredPosition.x-100,lvIconImage.rectTransform.anchoredPosition.y);
-            lvIconImage.rectTransform.DOAnchorPos(startPos, time).SetUpdate(true);
+            var targetPos = new Vector2(lvIconImage.rectTransform.anchoredPosition.x-100,lvIconImage.rectTransform.anchoredPosition.y);
+            lvIconImage.rectTransform.DOAnchorPos(targetPos, time).SetUpdate(true);
 
         }
         
         public void MoveRight(float time)
         {
-            var startPos = new Vector2(lvIconImage.rectTransform.anchoredPosition.x+100,lvIconImage.rectTransform.anchoredPosition.y);
-            lvIconImage.rectTransform.DOAnchorPos(startPos, time).SetUpdate(true).OnComplete(()=>{
+            var targetPos = new Vector2(lvIconImage.rectTransform.anchoredPosition.x+100,lvIconImage.rectTransform.anchoredPosition.y);
+            lvIconImage.rectTransform.DOAnchorPos(targetPos, time).SetUpdate(true).OnComplete(()=>{
                 // When a right scroll finishes, the whole bar is refreshed through the main UI's
                 // instance.
                 MonoSinglton<UIMgr>.Instance.FindUI<UI_Main>("UI_Main").uiLevelBar.RefreshLevelInfo();});
