@@ -104,9 +104,9 @@ public class UI_OP : UIBase
         if (MonoSinglton<GameManager>.Instance.GetPlayerData().maxPassedSceneLevel == 1)
         {
             MonoSinglton<UIMgr>.Instance.CloseUI(this.Identity, true);
-            UI_Map uI_Map = MonoSinglton<UIMgr>.Instance.OpenUI<UI_Map>(nameof(UI_Map));
-            uI_Map.SetCurMapPos(uI_Map.Level2MapIndex(MonoSinglton<GameManager>.Instance.GetPlayerData().maxPassedSceneLevel));
-            uI_Map.DelayClose(5f);
+            UI_Map uiMap = MonoSinglton<UIMgr>.Instance.OpenUI<UI_Map>(nameof(UI_Map));
+            uiMap.SetCurMapPos(uiMap.Level2MapIndex(MonoSinglton<GameManager>.Instance.GetPlayerData().maxPassedSceneLevel));
+            uiMap.DelayClose(5f);
             MonoSinglton<TimerManager>.Instance.ApplyTimer(5f, () =>
             {
                 MonoSinglton<UIMgr>.Instance.OpenUI<UI_Main>(nameof(UI_Main));
