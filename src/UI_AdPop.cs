@@ -274,11 +274,11 @@ public class UI_AdPop : UIBase
     /// </summary>
     private void RefreshAdCount()
     {
-        int AddCount = MonoSinglton<GameManager>.Instance.GetMainAdCount(_adType);
+        int adCount = MonoSinglton<GameManager>.Instance.GetMainAdCount(_adType);
         var width = Math.Abs(CountBg.rect.size.x);
         // Bar width scales with views out of five. For example, 3 views on a 200-wide background
         // give 120.
-        Count.GetComponent<RectTransform>().sizeDelta = new Vector2((AddCount / 5f) * width, Count.GetComponent<RectTransform>().sizeDelta.y);
+        Count.GetComponent<RectTransform>().sizeDelta = new Vector2((adCount / 5f) * width, Count.GetComponent<RectTransform>().sizeDelta.y);
     }
 
     public override void OnDisview()
