@@ -213,7 +213,7 @@ public class UI_AdPop : UIBase
                     break;
             }
         };
-        GDTAD.ShowReward($"{_adType.ToString()}");
+        GDTAD.ShowReward(_adType.ToString());
     }
 
     /// <summary>
