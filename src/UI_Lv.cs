@@ -21,7 +21,6 @@ public class UI_Lv: UIBase
 
 	void onCanLvUp()
 	{
-		var ui_main = MonoSinglton<UIMgr>.Instance.FindUI<UI_Main>("UI_Main");
 		// The battle is ended 0.35s after the panel closes, not at the same moment.
 		MonoSinglton<TimerManager>.Instance.ApplyTimer(0.35f, () =>
 		{
