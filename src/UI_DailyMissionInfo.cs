@@ -47,9 +47,9 @@ public class UI_DailyMissionInfo : MonoBehaviour
         GameConfig.DailyMissionBaseConfig dailyMissionBaseConfig = MonoSinglton<GameConfigMgr>.Instance.gameConfig.FindDailyMissionBase(dmd.dailyMissionType);
         missionTitle.text = dailyMissionBaseConfig.MissionTitle;
         missionIcon.sprite = dailyMissionBaseConfig.MissionIcon;
-        MissionDesText.text = String.Format("{0}{1}"
+        MissionDesText.text = String.Format("{0} ({1}/{2})"
         ,MonoSinglton<DailyMissionManager>.Instance.GetMissionDes(dailyMissionType),
-        " (" + dmd.completeCounter + "/" + MonoSinglton<DailyMissionManager>.Instance.GetMissionCompleteCount(dailyMissionType) + ")");
+        dmd.completeCounter, MonoSinglton<DailyMissionManager>.Instance.GetMissionCompleteCount(dailyMissionType));
         missionFinished = dmd.state == 1;
         
 
