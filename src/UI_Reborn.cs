@@ -6,7 +6,7 @@ public class UI_Reborn : UIBase {
     public Button rebornButton;
     public Button backButton;
 
-    private bool onCancel;
+    private bool autoDecline;
 
     private float _openOnViewTime;
     void Start() {
@@ -29,7 +29,7 @@ public class UI_Reborn : UIBase {
         };
         // Stops the auto-decline timer while the ad plays; it is not turned back on if the ad is
         // skipped, so the panel then waits for a button.
-        onCancel = false;
+        autoDecline = false;
         GDTAD.ShowReward("reborn");
     }
 
@@ -49,7 +49,7 @@ public class UI_Reborn : UIBase {
         MonoSinglton<GameManager>.Instance.PauseBattle();
 
         _openOnViewTime = Time.realtimeSinceStartup;
-        onCancel = true;
+        autoDecline = true;
     }
 
     public override void OnDisview() {
@@ -58,7 +58,7 @@ public class UI_Reborn : UIBase {
     }
 
     private void Update() {
-        if (!onCancel) {
+        if (!autoDecline) {
             return;
         }
 
