@@ -21,7 +21,6 @@ public class UI_Lv: UIBase
 
 	void onCanLvUp()
 	{
-		var ui_main = MonoSinglton<UIMgr>.Instance.FindUI<UI_Main>("UI_Main");
 		// The battle is ended 0.35s after the panel closes, not at the same moment.
 		MonoSinglton<TimerManager>.Instance.ApplyTimer(0.35f, () =>
 		{
@@ -50,7 +49,7 @@ public class UI_Lv: UIBase
 	void Update(){
 		// Updated every frame from the exp ratio. If GetCurUpExp returns 0, the float division
 		// yields Infinity or NaN.
-		expFillImage.fillAmount = (float)MonoSinglton<GameManager>.Instance.GetCurExp() / MonoSinglton<GameManager>.Instance.GetCurUpExp();
+		expFillImage.fillAmount = MonoSinglton<GameManager>.Instance.GetCurExp() / MonoSinglton<GameManager>.Instance.GetCurUpExp();
 		// interactable is only written when it changes.
 		if(MonoSinglton<GameManager>.Instance.GetCanLvUp() != lvupButton.interactable){
 			lvupButton.interactable = MonoSinglton<GameManager>.Instance.GetCanLvUp();

@@ -31,7 +31,7 @@ public class UI_OP : UIBase
         {
             // Layout was authored for a 750-wide canvas; e.g. a 1080-wide canvas gives a ratio of
             // 1.44 for both scale and position.
-            resizeRatio = (float)MonoSinglton<UIMgr>.Instance.canvasWidth / 750f;
+            resizeRatio = MonoSinglton<UIMgr>.Instance.canvasWidth / 750f;
             var scale = item.rectTransform.localScale;
             item.rectTransform.localScale = resizeRatio * scale;
             item.rectTransform.anchoredPosition = resizeRatio * item.rectTransform.anchoredPosition;
@@ -104,9 +104,9 @@ public class UI_OP : UIBase
         if (MonoSinglton<GameManager>.Instance.GetPlayerData().maxPassedSceneLevel == 1)
         {
             MonoSinglton<UIMgr>.Instance.CloseUI(this.Identity, true);
-            UI_Map uI_Map = MonoSinglton<UIMgr>.Instance.OpenUI<UI_Map>(nameof(UI_Map));
-            uI_Map.SetCurMapPos(uI_Map.Level2MapIndex(MonoSinglton<GameManager>.Instance.GetPlayerData().maxPassedSceneLevel));
-            uI_Map.DelayClose(5f);
+            UI_Map uiMap = MonoSinglton<UIMgr>.Instance.OpenUI<UI_Map>(nameof(UI_Map));
+            uiMap.SetCurMapPos(uiMap.Level2MapIndex(MonoSinglton<GameManager>.Instance.GetPlayerData().maxPassedSceneLevel));
+            uiMap.DelayClose(5f);
             MonoSinglton<TimerManager>.Instance.ApplyTimer(5f, () =>
             {
                 MonoSinglton<UIMgr>.Instance.OpenUI<UI_Main>(nameof(UI_Main));
