@@ -41,22 +41,22 @@ public class GDTObject : MonoBehaviour
             onRewardLoaded();
         };
 
-        TGSDK.AdShowSuccessCallback = (s, s1) =>
+        TGSDK.AdShowSuccessCallback = (scene, network) =>
         {
-            this.onRewardExposed(s + "," + s1);
+            this.onRewardExposed(scene + "," + network);
         };
-        TGSDK.AdShowFailedCallback = (s, s1, arg3) =>
+        TGSDK.AdShowFailedCallback = (scene, network, error) =>
         {
-            this.onAdError(arg3);
+            this.onAdError(error);
         };
-        TGSDK.AdClickCallback = (s, s1) =>
+        TGSDK.AdClickCallback = (scene, network) =>
         {
             this.onAdClick();
         };
-        TGSDK.AdCloseCallback = (s, s1, arg3) =>
+        TGSDK.AdCloseCallback = (scene, network, award) =>
         {
             // The close flag becomes "yes"/"no". onAdFinish compares against "yes".
-            this.onAdFinish(arg3?"yes":"no");
+            this.onAdFinish(award?"yes":"no");
         };
         TGSDK.PreloadAd();
     }
@@ -71,13 +71,13 @@ public class GDTObject : MonoBehaviour
         }
     }
 
-    private void onRewardExposed(string s1)
+    private void onRewardExposed(string label)
     { 
         UnityEngine.Debug.Log("GDTAD onRewardExposed");
         try
         {
             Tea.adShow(GDTAD.adPosition);
-            Umeng.Analytics.Event("adShowSuccess",s1);
+            Umeng.Analytics.Event("adShowSuccess",label);
             Tracking.Instance.setEvent("event_4");
         }catch(Exception e){
             Console.WriteLine(e);
