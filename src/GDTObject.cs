@@ -110,8 +110,8 @@ public class GDTObject : MonoBehaviour
         if (GDTAD.ADFinishCallBack != null)
         {
             //广告播放超过5秒才触发的事件
-            bool nm = GDTAD.showTime!=0 && GDTAD.getNowLongTime() - GDTAD.showTime >= 5;
-            if (nm)
+            bool watchedLongEnough = GDTAD.showTime!=0 && GDTAD.getNowLongTime() - GDTAD.showTime >= 5;
+            if (watchedLongEnough)
             {
                 try{
                     Umeng.Analytics.Event("adShow",GDTAD.adPosition);
@@ -130,7 +130,7 @@ public class GDTObject : MonoBehaviour
                 MonoSinglton<GameManager>.Instance.NotifyAdShow();
 
                 // 播放完成上报event1
-                if (nm)
+                if (watchedLongEnough)
                 {
                     try
                     {
@@ -144,7 +144,7 @@ public class GDTObject : MonoBehaviour
             else
             {
                 // 播放失败
-                if (nm)
+                if (watchedLongEnough)
                 {
 					try{
                     Tracking.Instance.setEvent("event_3");
