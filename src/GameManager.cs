@@ -1679,7 +1679,7 @@ public class GameManager : MonoSinglton<GameManager>
         Vector2 uiEndPos = new Vector2((uiPos.x - Screen.width / 2) * (scaleFactor.x / Screen.width),
                                     (uiPos.y - Screen.height / 2) * (scaleFactor.y / Screen.height));
 
-        string resourceName = "Prefabs/UI/UIEffect/" + "ActiveEffect";
+        string resourceName = "Prefabs/UI/UIEffect/ActiveEffect";
 
         Sequence seq = DOTween.Sequence();
         for (int i = 0; i < effectNum; i++)
