@@ -441,15 +441,15 @@ public class GameManager : MonoSinglton<GameManager>
     //获得双倍金钱剩余时间
     public float GetDoubleBonusRestTime()
     {
-        int duration2 = Math.Max(playerSaveData.cacheDoubleBonusDuration, MonoSinglton<GameConfigMgr>.Instance.gameConfig.doubleMoneyDuration);
+        int duration = Math.Max(playerSaveData.cacheDoubleBonusDuration, MonoSinglton<GameConfigMgr>.Instance.gameConfig.doubleMoneyDuration);
 
-        duration2 = (int)(duration2 * MonoSinglton<BattleManager>.Instance.playerCtl.cAcupoint.GetBonusDurationMulti());
+        duration = (int)(duration * MonoSinglton<BattleManager>.Instance.playerCtl.cAcupoint.GetBonusDurationMulti());
 
         var now = UnbiasedTime.Instance.Now();
 
         var last = DateTime.FromBinary(long.Parse(playerSaveData.lastDoubleBonusTime));
 
-        return Mathf.Clamp((float)(duration2 - (now - last).TotalSeconds), 0, (float)duration2);
+        return Mathf.Clamp((float)(duration - (now - last).TotalSeconds), 0, (float)duration);
     }
     /// <summary>
     /// 同步双倍金钱倒计时
