@@ -944,15 +944,15 @@ public class GameManager : MonoSinglton<GameManager>
             return BuySkillResult.LackMoney;
         }
         int maxSkillGroupLevel = 1;
-        int maxSkillLevel = GetPlayerData().maxPassedSceneLevel;
+        int maxPassedLevel = GetPlayerData().maxPassedSceneLevel;
         // Skill groups that can be bought depend on progress. Up to level 5 only A. Levels 6 to 13
         // add B. From 14, C is added once its first skill is unlocked. Random.Range with an int
         // maximum excludes that maximum, so 2 means A or B.
-        if (maxSkillLevel > 5 && maxSkillLevel < 14)
+        if (maxPassedLevel > 5 && maxPassedLevel < 14)
         {
             maxSkillGroupLevel = 2;
         }
-        else if (maxSkillLevel >= 14)
+        else if (maxPassedLevel >= 14)
         {
             if (GetSkillGroup(SkillGroupData.GroupType.C).isGroupUnlock(0))
             {
