@@ -235,7 +235,7 @@ public class GameManager : MonoSinglton<GameManager>
         Save();
 
         UI_Treasure ui_Treasure = MonoSinglton<UIMgr>.Instance.FindUI<UI_Treasure>("UI_Treasure");
-        if (ui_Treasure != null && ui_Treasure != null)
+        if (ui_Treasure != null)
         {
             ui_Treasure.OnFreeChanged();
         }
