@@ -86,9 +86,9 @@ public class UIMgr : MonoSinglton<UIMgr>
     }
 
     /// <summary>
-    /// flag true destroys the screen, false only hides it. A screen that is not open is left alone.
+    /// destroy true destroys the screen, false only hides it. A screen that is not open is left alone.
     /// </summary>
-    public void CloseUI(string uiName, bool flag = false)
+    public void CloseUI(string uiName, bool destroy = false)
     {
         UIBase ui = FindUI<UIBase>(uiName);
         if (ui == null || !openedUIs.Contains(ui))
@@ -97,7 +97,7 @@ public class UIMgr : MonoSinglton<UIMgr>
         }
         openedUIs.Remove(ui);
         ui.OnDisview();
-        if (flag)
+        if (destroy)
         {
             loadedUIs.Remove(uiName);
             Destroy(ui.gameObject);
