@@ -235,7 +235,7 @@ public class GameManager : MonoSinglton<GameManager>
         Save();
 
         UI_Treasure ui_Treasure = MonoSinglton<UIMgr>.Instance.FindUI<UI_Treasure>("UI_Treasure");
-        if (ui_Treasure != null && ui_Treasure != null)
+        if (ui_Treasure != null)
         {
             ui_Treasure.OnFreeChanged();
         }
@@ -441,15 +441,15 @@ public class GameManager : MonoSinglton<GameManager>
     //获得双倍金钱剩余时间
     public float GetDoubleBonusRestTime()
     {
-        int duration2 = Math.Max(playerSaveData.cacheDoubleBonusDuration, MonoSinglton<GameConfigMgr>.Instance.gameConfig.doubleMoneyDuration);
+        int duration = Math.Max(playerSaveData.cacheDoubleBonusDuration, MonoSinglton<GameConfigMgr>.Instance.gameConfig.doubleMoneyDuration);
 
-        duration2 = (int)(duration2 * MonoSinglton<BattleManager>.Instance.playerCtl.cAcupoint.GetBonusDurationMulti());
+        duration = (int)(duration * MonoSinglton<BattleManager>.Instance.playerCtl.cAcupoint.GetBonusDurationMulti());
 
         var now = UnbiasedTime.Instance.Now();
 
         var last = DateTime.FromBinary(long.Parse(playerSaveData.lastDoubleBonusTime));
 
-        return Mathf.Clamp((float)(duration2 - (now - last).TotalSeconds), 0, (float)duration2);
+        return Mathf.Clamp((float)(duration - (now - last).TotalSeconds), 0, (float)duration);
     }
     /// <summary>
     /// 同步双倍金钱倒计时
@@ -944,15 +944,15 @@ public class GameManager : MonoSinglton<GameManager>
             return BuySkillResult.LackMoney;
         }
         int maxSkillGroupLevel = 1;
-        int maxSkillLevel = GetPlayerData().maxPassedSceneLevel;
+        int maxPassedLevel = GetPlayerData().maxPassedSceneLevel;
         // Skill groups that can be bought depend on progress. Up to level 5 only A. Levels 6 to 13
         // add B. From 14, C is added once its first skill is unlocked. Random.Range with an int
         // maximum excludes that maximum, so 2 means A or B.
-        if (maxSkillLevel > 5 && maxSkillLevel < 14)
+        if (maxPassedLevel > 5 && maxPassedLevel < 14)
         {
             maxSkillGroupLevel = 2;
         }
-        else if (maxSkillLevel >= 14)
+        else if (maxPassedLevel >= 14)
         {
             if (GetSkillGroup(SkillGroupData.GroupType.C).isGroupUnlock(0))
             {
@@ -1679,7 +1679,7 @@ public class GameManager : MonoSinglton<GameManager>
         Vector2 uiEndPos = new Vector2((uiPos.x - Screen.width / 2) * (scaleFactor.x / Screen.width),
                                     (uiPos.y - Screen.height / 2) * (scaleFactor.y / Screen.height));
 
-        string resourceName = "Prefabs/UI/UIEffect/" + "ActiveEffect";
+        string resourceName = "Prefabs/UI/UIEffect/ActiveEffect";
 
         Sequence seq = DOTween.Sequence();
         for (int i = 0; i < effectNum; i++)
