@@ -1,4 +1,3 @@
-// Stands in for the game's missing AcupointsData asset class (Config/Acupoint, keyed by uid).
 using System;
 using System.Collections.Generic;
 using UnityEngine;

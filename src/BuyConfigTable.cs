@@ -1,4 +1,3 @@
-// Stands in for the game's missing BuyConfigTable (Config/Table/BuyConfig).
 using System.Collections.Generic;
 using System.Globalization;
 

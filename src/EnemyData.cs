@@ -1,4 +1,3 @@
-// Stands in for the game's missing EnemyData asset class (Config/Enemy).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
