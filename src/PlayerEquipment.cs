@@ -165,36 +165,36 @@ public class PlayerEquipment {
 
 	public float GetHealAddtion() {
 
-		float atkValue = 0.0f;
+		float healValue = 0.0f;
 		foreach (EquipmentData.EquipmentEffect effect in levelSetup.equipmentEffects) {
 			if (effect.effectType == EquipmentData.EffectType.HealAddition)
 			{
-				atkValue += float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture);
+				healValue += float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture);
 			}
 		}
-		return atkValue;
+		return healValue;
 	}
 
 	public float GetDoubleAddtion() {
-		float atkValue = 0.0f;
+		float doubleValue = 0.0f;
 		foreach (EquipmentData.EquipmentEffect effect in levelSetup.equipmentEffects) {
 			if (effect.effectType == EquipmentData.EffectType.DoubleAddition)
 			{
-				atkValue += float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture);
+				doubleValue += float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture);
 			}
 		}
-		return atkValue;
+		return doubleValue;
 	}
 
 	public float GetMoneyAddtion() {
-		float atkValue = 0.0f;
+		float moneyValue = 0.0f;
 		foreach (EquipmentData.EquipmentEffect effect in levelSetup.equipmentEffects) {
 			if (effect.effectType == EquipmentData.EffectType.MoneyAddition)
 			{
-				atkValue += float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture);
+				moneyValue += float.Parse(effect.effectParams[0], CultureInfo.InvariantCulture);
 			}
 		}
-		return atkValue;
+		return moneyValue;
 	}
 
 	/// <summary>
@@ -229,17 +229,17 @@ public class PlayerEquipment {
 	}
 	public int GetBuffRoundEnhance(CBuffType cBuffType)
 	{
-		int fAdd = 0;
+		int roundAdd = 0;
 		foreach (EquipmentData.EquipmentEffect effect in levelSetup.equipmentEffects) {
 			if (effect.effectType == EquipmentData.EffectType.EnhanceBuffRound)
 			{
 				if(cBuffType.ToString() == effect.effectParams[0])
 				{
-					fAdd += int.Parse(effect.effectParams[1]);
+					roundAdd += int.Parse(effect.effectParams[1]);
 				}
 			}
 		}
-		return fAdd;
+		return roundAdd;
 	}
 	public float GetCriticalDmgEnhance() {
 		float criticalValue = 0.0f;
