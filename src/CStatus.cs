@@ -241,9 +241,9 @@ public class CStatus : MonoBehaviour
         _skillTotalHealth = 0;
         if (MonoSinglton<GameManager>.Instance.gameMode == GameManager.GameMode.SceneLevelMode)
         {
-            foreach (var singleSkillData in controler.playerEquipGroup)
+            foreach (var item in controler.playerEquipGroup)
             {
-                EquipGroup equipGroup = singleSkillData.Value;
+                EquipGroup equipGroup = item.Value;
                 float equipHpValue = controler.cEquipment.GetGroupSkillHpEnhance((SkillGroupData.GroupType)equipGroup.group.groupType, equipGroup.group.groupIndex);
                 float schoolHpValue = SchoolHelper.GetGroupSkillHpEnhance((SkillGroupData.GroupType)equipGroup.group.groupType, equipGroup.group.groupIndex);
                 SkillGroupData.SingleSkillData single = equipGroup.group.GetCurrentSingleSkill();
@@ -256,11 +256,11 @@ public class CStatus : MonoBehaviour
             // The challenge UI must already exist, because its result is used without a null
             // check.
             UI_ChallengeMode ui = MonoSinglton<UIMgr>.Instance.FindUI<UI_ChallengeMode>("UI_ChallengeMode");
-            foreach (var singleSkillData in ui.ui_Equipement.equipSkills)
+            foreach (var item in ui.ui_Equipement.equipSkills)
             {
-                SkillGroup group = MonoSinglton<GameManager>.Instance.GetSkillGroup(singleSkillData.Value.groupType);
-                SkillGroupData.GroupType type = singleSkillData.Value.groupType;
-                int index = singleSkillData.Value.groupIndex;
+                SkillGroup group = MonoSinglton<GameManager>.Instance.GetSkillGroup(item.Value.groupType);
+                SkillGroupData.GroupType type = item.Value.groupType;
+                int index = item.Value.groupIndex;
 
                 float equipHpValue = controler.cEquipment.GetGroupSkillHpEnhance(type, index);
                 float schoolHpValue = SchoolHelper.GetGroupSkillHpEnhance(type, index);
