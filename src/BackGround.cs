@@ -75,10 +75,9 @@ public class BackGround : MonoBehaviour
             {
                 foreach (var bg in sceneBackground)
                 {
-                    Transform BGtrans = bg;
-                    Vector3 PlayerPosition = BGtrans.transform.position;
-                    PlayerPosition.z = MonoSinglton<BattleManager>.Instance.playerCtl.transform.position.z;
-                    BGtrans.transform.position = PlayerPosition;
+                    Vector3 bgPosition = bg.transform.position;
+                    bgPosition.z = MonoSinglton<BattleManager>.Instance.playerCtl.transform.position.z;
+                    bg.transform.position = bgPosition;
                 }
                 curBg = null;
             }
