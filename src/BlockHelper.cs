@@ -49,13 +49,12 @@ public class BlockHelper
                     return;
                 }
                 //格挡统计
-                string normalName = "parry_appear";
                 Dictionary<string, object> normal = new Dictionary<string, object>();
                 // Both modes use the same event name, so parry_source is what tells them apart.
                 normal.Add("parry_source", "double power");
                 normal.Add("parry_click", NormalBlockCount);
                 normal.Add("parry_success", NormalBlockSucceedCount);
-                Tea.onEvent(normalName,normal);
+                Tea.onEvent("parry_appear", normal);
                 NormalBlockCount = 0;
                 NormalBlockSucceedCount = 0;
                 break;
@@ -65,12 +64,11 @@ public class BlockHelper
                     return;
                 }
                 //格挡统计
-                string blockName = "parry_appear";
                 Dictionary<string, object> block = new Dictionary<string, object>();
                 block.Add("parry_source", "parry challage");
                 block.Add("parry_click", BlockModeBlockCount);
                 block.Add("parry_success", BlockModeBlockSucceedCount);
-                Tea.onEvent(blockName, block);
+                Tea.onEvent("parry_appear", block);
                 BlockModeBlockCount = 0;
                 BlockModeBlockSucceedCount = 0;
                 break;
