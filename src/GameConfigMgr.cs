@@ -190,7 +190,7 @@ public class GameConfigMgr : MonoSinglton<GameConfigMgr> {
         for (int i = 0; i < challengeAsset.challengeSet.Count; i++) {
             var csv = gameConfig.ChallengeAsset.challengeSet[i];
 
-            var ChallengeData = new ChallengeData() {
+            var challengeData = new ChallengeData() {
                 mapIndex = i,
                 mapName = csv.mapName,
                 mapIcon = csv.mapIcon,
@@ -200,8 +200,8 @@ public class GameConfigMgr : MonoSinglton<GameConfigMgr> {
                 ChallengeItems = new List<ChallengeData.ChallengeItem>(),
                 challengeTips = csv.chalengeTips,
             };
-            ChallengeData.LoadTable(csv.challengeItems);
-            ChallengeDatas.Add(ChallengeData);
+            challengeData.LoadTable(csv.challengeItems);
+            ChallengeDatas.Add(challengeData);
         }
     }
 
