@@ -261,9 +261,9 @@ public class GameConfigMgr : MonoSinglton<GameConfigMgr> {
     }
 
     private void LoadUnit() {
-        var unitsDatas = Resources.LoadAll<UnitData>("Config/Unit");
-        foreach (var units in unitsDatas) {
-            this.unitsDatas.Add(units.identity, units);
+        var assets = Resources.LoadAll<UnitData>("Config/Unit");
+        foreach (var asset in assets) {
+            unitsDatas.Add(asset.identity, asset);
         }
     }
     public BlueprintData blueprintData;
