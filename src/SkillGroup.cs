@@ -261,8 +261,7 @@ public class SkillGroup {
 		ret.groupIndex = 0;
         ret.groupType = (int)groupType;
 		var groupData = MonoSinglton<GameConfigMgr>.Instance.FindSkillGroup(groupType);
-		// Compares with GroupType.A, whose value is 0.
-		if (groupType == 0) {
+		if (groupType == SkillGroupData.GroupType.A) {
 			ret.skillStarLevel.Add(1);
 		}
 		else {
