@@ -196,8 +196,8 @@ public class UI_SkillDetail : UIBase
 
         // Next star level, clamped to the skill's maximum; at max level the "next" data is the
         // current level, so the added values show +0.
-        int skinLv = Mathf.Clamp(starLevel + 1, 1, group.MaxStarLevel(index));
-        var nextSkinSkillData = group.GetSingleSkillData(index, skinLv);
+        int nextStarLv = Mathf.Clamp(starLevel + 1, 1, group.MaxStarLevel(index));
+        var nextStarSkillData = group.GetSingleSkillData(index, nextStarLv);
         var nor1SkillData = group.GetSingleSkillData(index, 1);
         var nor3SkillData = group.GetSingleSkillData(index, 3);
         var nor6SkillData = group.GetSingleSkillData(index, 6);
@@ -218,14 +218,14 @@ public class UI_SkillDetail : UIBase
         if (starLevel > 0)
         {
             //下一级进度条
-            float atk = (float)(nextSkinSkillData.BaseAttack / maxSingleSkillData.BaseAttack) + 0.005f * nextSkinSkillData.starLevel;
+            float atk = (float)(nextStarSkillData.BaseAttack / maxSingleSkillData.BaseAttack) + 0.005f * nextStarSkillData.starLevel;
             nextStarAtkFill.GetComponent<Image>().fillAmount = atk;
             //当前级进度条
             float curAtk = (float)(singleSkillData.BaseAttack / maxSingleSkillData.BaseAttack) + 0.005f * singleSkillData.starLevel;
             curStarAtkFill.GetComponent<Image>().fillAmount = curAtk;
 
             //下一级进度条
-            float hp = (float)(nextSkinSkillData.BaseHealth / maxSingleSkillData.BaseHealth) + 0.005f * nextSkinSkillData.starLevel;
+            float hp = (float)(nextStarSkillData.BaseHealth / maxSingleSkillData.BaseHealth) + 0.005f * nextStarSkillData.starLevel;
             nextStarHpFill.GetComponent<Image>().fillAmount = hp;
             //当前级进度条
             float curhp = (float)(singleSkillData.BaseHealth / maxSingleSkillData.BaseHealth) + 0.005f * singleSkillData.starLevel;
@@ -233,16 +233,16 @@ public class UI_SkillDetail : UIBase
 
             nextStarAtk.text = singleSkillData.BaseAttack.ToString();
             nextStarHp.text = singleSkillData.BaseHealth.ToString();
-            nextStarAddAtk.text = "+" + (nextSkinSkillData.BaseAttack - singleSkillData.BaseAttack);
-            nextStarAddHp.text = "+" + (nextSkinSkillData.BaseHealth - singleSkillData.BaseHealth);
-            NextStarEffectText.text = string.Format(BuffHelper.GetBuffDesString(nextSkinSkillData.buffData));
+            nextStarAddAtk.text = "+" + (nextStarSkillData.BaseAttack - singleSkillData.BaseAttack);
+            nextStarAddHp.text = "+" + (nextStarSkillData.BaseHealth - singleSkillData.BaseHealth);
+            NextStarEffectText.text = string.Format(BuffHelper.GetBuffDesString(nextStarSkillData.buffData));
         }
         // TitleBgs needs one sprite per GroupType value, in enum order.
         TitleBg.sprite = TitleBgs[(int)groupType];
 
         // The buff icon follows the next star level's buff type, and is hidden when the config has
         // no icon for it.
-        var buffIcon = MonoSinglton<GameConfigMgr>.Instance.gameConfig.GetBuffIcon(nextSkinSkillData.buffData.buffType);
+        var buffIcon = MonoSinglton<GameConfigMgr>.Instance.gameConfig.GetBuffIcon(nextStarSkillData.buffData.buffType);
         if (buffIcon != null)
         {
             BuffIcon.gameObject.SetActive(true);
