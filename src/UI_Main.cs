@@ -1471,20 +1471,20 @@ public class UI_Main : UIBase
             return;
         if (MonoSinglton<GameManager>.Instance.hasRandomLvUp)
         {
-            List<int> freeIdList = new List<int>();
+            List<int> filledSlotList = new List<int>();
             // This list holds the equip slots that are not empty, and the box lands on one of them
             // at random. If every slot is empty, slot 0 is used.
             for (int i = 0; i < ui_Equipement.SlotCount; i++)
             {
                 if (!ui_Equipement.isSlotEmpty(i))
                 {
-                    freeIdList.Add(i);
+                    filledSlotList.Add(i);
                 }
             }
             int slotIndex = 0;
-            if (freeIdList.Count > 0)
+            if (filledSlotList.Count > 0)
             {
-                slotIndex = freeIdList[UnityEngine.Random.Range(0, freeIdList.Count)];
+                slotIndex = filledSlotList[UnityEngine.Random.Range(0, filledSlotList.Count)];
             }
             var targetRect = ui_Equipement.equipSlots[slotIndex];
             LvBoxRect.position = targetRect.position;
