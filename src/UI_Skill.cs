@@ -44,10 +44,9 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
         if (isChallenge)
         {
             LvBg.gameObject.SetActive(false);
-            var level = groupLv;
             // In challenge mode the level is one-based, while groupIndex is the zero-based index
             // into the skill group.
-            groupIndex = level - 1;
+            groupIndex = groupLv - 1;
             data = skillGroup.GetSkillDataOrDefault(groupIndex);
             skillGroup.GetSingleSkillData(groupIndex);
             Icon.sprite = skillGroup.GetIcon(groupIndex);
@@ -149,9 +148,9 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
                     // The callback runs after this drag has ended, so the trash branch does not
                     // reach the Reset2Host at the end of HandleEndDrag; the decline path calls it
                     // here instead.
-                    ui.confrimCb = (b) =>
+                    ui.confrimCb = (confirmed) =>
                     {
-                        if (b)
+                        if (confirmed)
                         {
                             uiMain.ui_Shortage.RemoveFromShortage(int.Parse(HostSlot.name));
                             int playerBuyLv = MonoSinglton<GameManager>.Instance.GetPlayerData().buyLevel;
@@ -248,9 +247,9 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
                         if (ui_guide != null)
                             ui_guide.onEquip();
 
-                        UI_Guide3 ui_guide2 = MonoSinglton<UIMgr>.Instance.FindUI<UI_Guide3>("UI_Guide3");
-                        if (ui_guide2 != null)
-                            ui_guide2.onEquip();
+                        UI_Guide3 ui_guide3 = MonoSinglton<UIMgr>.Instance.FindUI<UI_Guide3>("UI_Guide3");
+                        if (ui_guide3 != null)
+                            ui_guide3.onEquip();
 
                     }
 
