@@ -39,7 +39,7 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
         Icon.sprite = skillGroup.GetCurrentIcon();
         Level = groupLv;
         LvBg.gameObject.SetActive(true);
-        LvBg.sprite = Resources.Load(("UI/" + (isChallenge? "Skill/UI_skill_icon_star" : "UI_NumFrame_gongfu")), typeof(Sprite)) as Sprite;
+        LvBg.sprite = Resources.Load("UI/" + (isChallenge? "Skill/UI_skill_icon_star" : "UI_NumFrame_gongfu"), typeof(Sprite)) as Sprite;
         SkillNum.gameObject.SetActive(false);
         if (isChallenge)
         {
@@ -166,7 +166,7 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
                             // The card is removed from storage before the flight starts, and
                             // isFlying makes Reset2Host and every drag handler a no-op until the
                             // card is destroyed.
-                            FlyTo((currentOverlayObj.transform.position), () =>
+                            FlyTo(currentOverlayObj.transform.position, () =>
                             {
 
                                 // isDestroy is set before the shrink tween so no drag can start
@@ -194,7 +194,7 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
                         MonoSinglton<GameManager>.Instance.GainMoney(money);
                         Debug.Log("回收金钱 = " + money);
                     }
-                    FlyTo((currentOverlayObj.transform.position), () =>
+                    FlyTo(currentOverlayObj.transform.position, () =>
                     {
 
                         isDestroy = true;
@@ -329,9 +329,9 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
                     } else
                     {
                         uiMain.ui_Shortage.AddToShortage(thisShortageSlot, currentOverlayObj.GetComponent<UI_Skill>());
-                        Debug.Log((thisShortageSlot));
+                        Debug.Log(thisShortageSlot);
                         uiMain.ui_Equipement.EquipSkill(otherEquipSlot, this);
-                        Debug.Log((otherEquipSlot));
+                        Debug.Log(otherEquipSlot);
                         Debug.Log("装备区交换");
                     }
 
@@ -471,7 +471,7 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
         HideMergeEffect();
         this.transform.position = endPos;
         // The tween moves by x_offset and returns through one yoyo loop, ending at endPos.
-        return transform.DOMoveX((endPos.x + x_offset), duration).SetLoops(2, LoopType.Yoyo).SetUpdate(true);
+        return transform.DOMoveX(endPos.x + x_offset, duration).SetLoops(2, LoopType.Yoyo).SetUpdate(true);
     }
     public void AnimaDestroy(Vector3 endPos,float x_offset,float duration)
     {
