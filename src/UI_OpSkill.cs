@@ -91,12 +91,12 @@ public class UI_OpSkill : MonoBehaviour
         int curMagic = group.GetCurMat(groupIndex);
         int needMagic = group.GetNextNeedMat(groupIndex);
         // needMagic is int.MaxValue at max level; the fill is then forced to 1 below.
-        fillMatImage.fillAmount = (float)curMagic / (float)needMagic;
+        fillMatImage.fillAmount = (float)curMagic / needMagic;
 
         if (needMagic == int.MaxValue)
         {
             fillMatImage.fillAmount = 1;
-            matText.text = string.Format("最高等级");
+            matText.text = "最高等级";
         }
         else
         {

@@ -66,7 +66,7 @@ public class UI_Quality : UIBase
         MatText2.text = curMat>=needBuyMat? $"{curMat}/{needBuyMat}":"材料不足";
         buttonBuyLevelUp.interactable = curMat >= needBuyMat;
 
-        MatFill.fillAmount = (float)curMat / (float)buyData.NeedMat;
+        MatFill.fillAmount = (float)curMat / buyData.NeedMat;
         // At the max level the button stays disabled whatever material is held.
         if (buyLevel >= MonoSinglton<GameConfigMgr>.Instance.MaxBuyLevel)
         {

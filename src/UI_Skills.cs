@@ -108,7 +108,7 @@ public class UI_Skills : UIBase
         if (buyData == null)
         {
             buyLevelFill.fillAmount = 1;
-            buyMatText.text = $"最高等级";
+            buyMatText.text = "最高等级";
             buyLevelArrow.SetActive(false);
         }
         else
