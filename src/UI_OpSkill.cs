@@ -88,19 +88,19 @@ public class UI_OpSkill : MonoBehaviour
         int lv = group.GetStarLevel(index);
         startLvtext.text = lv.ToString();
 
-        int curMagic = group.GetCurMat(groupIndex);
-        int needMagic = group.GetNextNeedMat(groupIndex);
-        // needMagic is int.MaxValue at max level; the fill is then forced to 1 below.
-        fillMatImage.fillAmount = (float)curMagic / needMagic;
+        int curMat = group.GetCurMat(groupIndex);
+        int needMat = group.GetNextNeedMat(groupIndex);
+        // needMat is int.MaxValue at max level; the fill is then forced to 1 below.
+        fillMatImage.fillAmount = (float)curMat / needMat;
 
-        if (needMagic == int.MaxValue)
+        if (needMat == int.MaxValue)
         {
             fillMatImage.fillAmount = 1;
             matText.text = "最高等级";
         }
         else
         {
-            matText.text = string.Format("{0}/{1}", curMagic, needMagic);
+            matText.text = string.Format("{0}/{1}", curMat, needMat);
         }
 
         SkillData skillData = null;
@@ -128,8 +128,8 @@ public class UI_OpSkill : MonoBehaviour
             Debug.Log("Get Skill Index = " + index);
         }
         // The arrow shows when enough material is stored for the next star level; at max level
-        // curMagic cannot reach int.MaxValue.
-        levelUpArrow.SetActive(curMagic >= needMagic);
+        // curMat cannot reach int.MaxValue.
+        levelUpArrow.SetActive(curMat >= needMat);
 
         if (MonoSinglton<GameManager>.Instance.isNewSkill(groupType, groupIndex))
         {
