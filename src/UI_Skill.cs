@@ -662,20 +662,20 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
             // HostSlot names must parse as integers; the detail panel is given a plate type of 1
             // or 2 for the first or last slot of each storage row (0, 6 or 5, 11) and of the
             // equipment row (0 or 4).
-            int hostShortageIndex = int.Parse(HostSlot.name);
+            int hostSlotIndex = int.Parse(HostSlot.name);
             int headPlateType = 0;
             if (HostSlot.tag == "ShortageSlot")
             {
-                if (hostShortageIndex == 0 || hostShortageIndex == 6)
+                if (hostSlotIndex == 0 || hostSlotIndex == 6)
                     headPlateType = 1;
-                else if (hostShortageIndex == 5 || hostShortageIndex == 11)
+                else if (hostSlotIndex == 5 || hostSlotIndex == 11)
                     headPlateType = 2;
             }
             else if (HostSlot.tag == "EqupeSlot")
             {
-                if (hostShortageIndex == 0)
+                if (hostSlotIndex == 0)
                     headPlateType = 1;
-                else if (hostShortageIndex == 4)
+                else if (hostSlotIndex == 4)
                     headPlateType = 2;
             }
             var playerStatus = MonoSinglton<BattleManager>.Instance.playerCtl.Status;
