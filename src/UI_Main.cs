@@ -1305,9 +1305,9 @@ public class UI_Main : UIBase
     private bool CheckTreasureRed()
     {
         int coinBoxADCount = MonoSinglton<GameManager>.Instance.GetPlayerData().BoxAdCount[coinTreasure.boxId];
-        string CoinBoxADTime = MonoSinglton<GameManager>.Instance.GetPlayerData().ADIntervalTime[coinTreasure.boxId];
+        string coinBoxADTime = MonoSinglton<GameManager>.Instance.GetPlayerData().ADIntervalTime[coinTreasure.boxId];
         if (coinTreasure.adCount - coinBoxADCount > 0
-            && this.getResetTime(this.coinTreasure, CoinBoxADTime) < 0.5f)
+            && this.getResetTime(this.coinTreasure, coinBoxADTime) < 0.5f)
         {
             return true;
         }
