@@ -1623,10 +1623,9 @@ public class UI_Main : UIBase
         }
         else
         {
-            float calculateValue = newSkillUpCD - 5;
             // Lowering the cooldown never takes it below MinNewSkillUpCD. Raising it has no upper
             // limit.
-            newSkillUpCD = Mathf.Max(calculateValue, MonoSinglton<GameConfigMgr>.Instance.gameConfig.MinNewSkillUpCD);
+            newSkillUpCD = Mathf.Max(newSkillUpCD - 5, MonoSinglton<GameConfigMgr>.Instance.gameConfig.MinNewSkillUpCD);
         }
     }
 }
