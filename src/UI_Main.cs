@@ -1305,9 +1305,9 @@ public class UI_Main : UIBase
     private bool CheckTreasureRed()
     {
         int coinBoxADCount = MonoSinglton<GameManager>.Instance.GetPlayerData().BoxAdCount[coinTreasure.boxId];
-        string CoinBoxADTime = MonoSinglton<GameManager>.Instance.GetPlayerData().ADIntervalTime[coinTreasure.boxId];
+        string coinBoxADTime = MonoSinglton<GameManager>.Instance.GetPlayerData().ADIntervalTime[coinTreasure.boxId];
         if (coinTreasure.adCount - coinBoxADCount > 0
-            && this.getResetTime(this.coinTreasure, CoinBoxADTime) < 0.5f)
+            && this.getResetTime(this.coinTreasure, coinBoxADTime) < 0.5f)
         {
             return true;
         }
@@ -1471,20 +1471,20 @@ public class UI_Main : UIBase
             return;
         if (MonoSinglton<GameManager>.Instance.hasRandomLvUp)
         {
-            List<int> freeIdList = new List<int>();
+            List<int> filledSlotList = new List<int>();
             // This list holds the equip slots that are not empty, and the box lands on one of them
             // at random. If every slot is empty, slot 0 is used.
             for (int i = 0; i < ui_Equipement.SlotCount; i++)
             {
                 if (!ui_Equipement.isSlotEmpty(i))
                 {
-                    freeIdList.Add(i);
+                    filledSlotList.Add(i);
                 }
             }
             int slotIndex = 0;
-            if (freeIdList.Count > 0)
+            if (filledSlotList.Count > 0)
             {
-                slotIndex = freeIdList[UnityEngine.Random.Range(0, freeIdList.Count)];
+                slotIndex = filledSlotList[UnityEngine.Random.Range(0, filledSlotList.Count)];
             }
             var targetRect = ui_Equipement.equipSlots[slotIndex];
             LvBoxRect.position = targetRect.position;
@@ -1623,10 +1623,9 @@ public class UI_Main : UIBase
         }
         else
         {
-            float calculateValue = newSkillUpCD - 5;
             // Lowering the cooldown never takes it below MinNewSkillUpCD. Raising it has no upper
             // limit.
-            newSkillUpCD = Mathf.Max(calculateValue, MonoSinglton<GameConfigMgr>.Instance.gameConfig.MinNewSkillUpCD);
+            newSkillUpCD = Mathf.Max(newSkillUpCD - 5, MonoSinglton<GameConfigMgr>.Instance.gameConfig.MinNewSkillUpCD);
         }
     }
 }

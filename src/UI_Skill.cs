@@ -39,15 +39,14 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
         Icon.sprite = skillGroup.GetCurrentIcon();
         Level = groupLv;
         LvBg.gameObject.SetActive(true);
-        LvBg.sprite = Resources.Load(("UI/" + (isChallenge? "Skill/UI_skill_icon_star" : "UI_NumFrame_gongfu")), typeof(Sprite)) as Sprite;
+        LvBg.sprite = Resources.Load("UI/" + (isChallenge? "Skill/UI_skill_icon_star" : "UI_NumFrame_gongfu"), typeof(Sprite)) as Sprite;
         SkillNum.gameObject.SetActive(false);
         if (isChallenge)
         {
             LvBg.gameObject.SetActive(false);
-            var level = groupLv;
             // In challenge mode the level is one-based, while groupIndex is the zero-based index
             // into the skill group.
-            groupIndex = level - 1;
+            groupIndex = groupLv - 1;
             data = skillGroup.GetSkillDataOrDefault(groupIndex);
             skillGroup.GetSingleSkillData(groupIndex);
             Icon.sprite = skillGroup.GetIcon(groupIndex);
@@ -149,9 +148,9 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
                     // The callback runs after this drag has ended, so the trash branch does not
                     // reach the Reset2Host at the end of HandleEndDrag; the decline path calls it
                     // here instead.
-                    ui.confrimCb = (b) =>
+                    ui.confrimCb = (confirmed) =>
                     {
-                        if (b)
+                        if (confirmed)
                         {
                             uiMain.ui_Shortage.RemoveFromShortage(int.Parse(HostSlot.name));
                             int playerBuyLv = MonoSinglton<GameManager>.Instance.GetPlayerData().buyLevel;
@@ -167,7 +166,7 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
                             // The card is removed from storage before the flight starts, and
                             // isFlying makes Reset2Host and every drag handler a no-op until the
                             // card is destroyed.
-                            FlyTo((currentOverlayObj.transform.position), () =>
+                            FlyTo(currentOverlayObj.transform.position, () =>
                             {
 
                                 // isDestroy is set before the shrink tween so no drag can start
@@ -195,7 +194,7 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
                         MonoSinglton<GameManager>.Instance.GainMoney(money);
                         Debug.Log("回收金钱 = " + money);
                     }
-                    FlyTo((currentOverlayObj.transform.position), () =>
+                    FlyTo(currentOverlayObj.transform.position, () =>
                     {
 
                         isDestroy = true;
@@ -248,9 +247,9 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
                         if (ui_guide != null)
                             ui_guide.onEquip();
 
-                        UI_Guide3 ui_guide2 = MonoSinglton<UIMgr>.Instance.FindUI<UI_Guide3>("UI_Guide3");
-                        if (ui_guide2 != null)
-                            ui_guide2.onEquip();
+                        UI_Guide3 ui_guide3 = MonoSinglton<UIMgr>.Instance.FindUI<UI_Guide3>("UI_Guide3");
+                        if (ui_guide3 != null)
+                            ui_guide3.onEquip();
 
                     }
 
@@ -330,9 +329,9 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
                     } else
                     {
                         uiMain.ui_Shortage.AddToShortage(thisShortageSlot, currentOverlayObj.GetComponent<UI_Skill>());
-                        Debug.Log((thisShortageSlot));
+                        Debug.Log(thisShortageSlot);
                         uiMain.ui_Equipement.EquipSkill(otherEquipSlot, this);
-                        Debug.Log((otherEquipSlot));
+                        Debug.Log(otherEquipSlot);
                         Debug.Log("装备区交换");
                     }
 
@@ -472,7 +471,7 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
         HideMergeEffect();
         this.transform.position = endPos;
         // The tween moves by x_offset and returns through one yoyo loop, ending at endPos.
-        return transform.DOMoveX((endPos.x + x_offset), duration).SetLoops(2, LoopType.Yoyo).SetUpdate(true);
+        return transform.DOMoveX(endPos.x + x_offset, duration).SetLoops(2, LoopType.Yoyo).SetUpdate(true);
     }
     public void AnimaDestroy(Vector3 endPos,float x_offset,float duration)
     {
@@ -663,20 +662,20 @@ public class UI_Skill : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
             // HostSlot names must parse as integers; the detail panel is given a plate type of 1
             // or 2 for the first or last slot of each storage row (0, 6 or 5, 11) and of the
             // equipment row (0 or 4).
-            int hostShortageIndex = int.Parse(HostSlot.name);
+            int hostSlotIndex = int.Parse(HostSlot.name);
             int headPlateType = 0;
             if (HostSlot.tag == "ShortageSlot")
             {
-                if (hostShortageIndex == 0 || hostShortageIndex == 6)
+                if (hostSlotIndex == 0 || hostSlotIndex == 6)
                     headPlateType = 1;
-                else if (hostShortageIndex == 5 || hostShortageIndex == 11)
+                else if (hostSlotIndex == 5 || hostSlotIndex == 11)
                     headPlateType = 2;
             }
             else if (HostSlot.tag == "EqupeSlot")
             {
-                if (hostShortageIndex == 0)
+                if (hostSlotIndex == 0)
                     headPlateType = 1;
-                else if (hostShortageIndex == 4)
+                else if (hostSlotIndex == 4)
                     headPlateType = 2;
             }
             var playerStatus = MonoSinglton<BattleManager>.Instance.playerCtl.Status;
