@@ -26,16 +26,16 @@ public class ChalllengeMapItem : MonoBehaviour
         MapButton.onClick.AddListener(() =>{
             // Level unlock is checked first, so a map locked on both counts shows only the level
             // message.
-            bool b1 = MonoSinglton<GameManager>.Instance.GetPlayerData().maxPassedSceneLevel < _challenge.unlockLevel;
-            bool b2 = _challenge.mapIndex == 0  ||
+            bool levelLocked = MonoSinglton<GameManager>.Instance.GetPlayerData().maxPassedSceneLevel < _challenge.unlockLevel;
+            bool previousCleared = _challenge.mapIndex == 0  ||
                     MonoSinglton<GameManager>.Instance.GetAdditionData().challengeResult[_challenge.mapIndex-1] >= 6;
-            if (b1)
+            if (levelLocked)
             {
                 Utils.ShowSignPopups2(string.Format("通关第{0}关解锁", _challenge.unlockLevel));
                 return;
             }
 
-            if (!b2)
+            if (!previousCleared)
             {
                 Utils.ShowSignPopups2("请先通关前边关卡");
                 return;
@@ -53,11 +53,11 @@ public class ChalllengeMapItem : MonoBehaviour
         transform.Find("Complete").gameObject.SetActive(MonoSinglton<GameManager>.Instance.GetAdditionData().challengeResult[_challenge.mapIndex] >= 6);
         
         //拿出通关数据
-        bool lockst= MonoSinglton<GameManager>.Instance.GetPlayerData().maxPassedSceneLevel < _challenge.unlockLevel;
-        LockObject.SetActive(lockst);
-        MapName.transform.parent.gameObject.SetActive(!lockst);
+        bool locked = MonoSinglton<GameManager>.Instance.GetPlayerData().maxPassedSceneLevel < _challenge.unlockLevel;
+        LockObject.SetActive(locked);
+        MapName.transform.parent.gameObject.SetActive(!locked);
         // Locked maps are drawn at 70% alpha.
-        Icon.color = new Color(1,1,1, lockst?0.7f:1);
+        Icon.color = new Color(1,1,1, locked?0.7f:1);
     }
 
     public void setSelect(bool isSel)
