@@ -82,7 +82,7 @@ public class ChallengeSwapManager : Singlton<ChallengeSwapManager>
 
         // Seconds left = configured duration for the stored index minus elapsed time. Example:
         // 3600 configured, 3000 elapsed gives 600.
-        float remainSeconds = (float)(MonoSinglton<GameConfigMgr>.Instance.gameConfig.ChallengeAsset.SwapDurationSet[MonoSinglton<GameManager>.Instance.GetAdditionData().challengeSwapDuration] - timePassed);
+        float remainSeconds = MonoSinglton<GameConfigMgr>.Instance.gameConfig.ChallengeAsset.SwapDurationSet[MonoSinglton<GameManager>.Instance.GetAdditionData().challengeSwapDuration] - timePassed;
 
         return Mathf.Max(0, remainSeconds);
     }
@@ -150,7 +150,7 @@ public class ChallengeSwapManager : Singlton<ChallengeSwapManager>
         }
 
         float totalTime = MonoSinglton<GameConfigMgr>.Instance.gameConfig.ChallengeAsset.SwapDurationSet[MonoSinglton<GameManager>.Instance.GetAdditionData().challengeSwapDuration];
-        float totalTimeHour = (float)totalTime / (60 * 60);
+        float totalTimeHour = totalTime / (60 * 60);
         SwapResult swapResule = new SwapResult()
         {
             IronCount = (int)(totalTimeHour * ironCount),
@@ -197,7 +197,7 @@ public class ChallengeSwapManager : Singlton<ChallengeSwapManager>
         }
 
         float totalTime = MonoSinglton<GameConfigMgr>.Instance.gameConfig.ChallengeAsset.SwapDurationSet[swapDuration];
-        float totalTimeHour = (float)totalTime / (60 * 60);
+        float totalTimeHour = totalTime / (60 * 60);
 
         return (int)(totalTimeHour * ironCount);
     }
