@@ -213,15 +213,15 @@ public class ChallengeSwapManager : Singlton<ChallengeSwapManager>
         // threshold the inputs exceed.
         for (int i = blueprintDrops.Count - 1; i >= 0; i--)
         {
-            ChallengeAsset.BlueprintDrop blueprintDrop1 = blueprintDrops[i];
-            if (mapIndex > blueprintDrop1.unlockMapindex)
+            ChallengeAsset.BlueprintDrop candidate = blueprintDrops[i];
+            if (mapIndex > candidate.unlockMapindex)
             {
-                blueprintDrop = blueprintDrop1;
+                blueprintDrop = candidate;
                 break;
             }
-            else if (lvIndex > blueprintDrop1.unlockLevelIndex)
+            else if (lvIndex > candidate.unlockLevelIndex)
             {
-                blueprintDrop = blueprintDrop1;
+                blueprintDrop = candidate;
                 break;
             }
         }
