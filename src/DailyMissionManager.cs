@@ -353,11 +353,11 @@ public class DailyMissionManager : MonoSinglton<DailyMissionManager>
 
         if (activeReward.rewardType == ActiveRewardTable.ReawrdType.Coin)
         {
-            MonoSinglton<GameManager>.Instance.GainCoin((int)activeReward.count,"");
+            MonoSinglton<GameManager>.Instance.GainCoin(activeReward.count,"");
         }
         else
         {
-            MonoSinglton<GameManager>.Instance.GainEquipMat((int)activeReward.count, "");
+            MonoSinglton<GameManager>.Instance.GainEquipMat(activeReward.count, "");
         }
 
 
