@@ -84,7 +84,6 @@ public class BlueprintManager : Singlton<BlueprintManager>
         {
             if (!blueprintCache[eqType].ContainsKey(quType))
             {
-                Dictionary<QualityLevel, int> temp = new Dictionary<QualityLevel, int>();
                 blueprintCache[eqType].Add(quType, 0);
             }
         }
