@@ -87,8 +87,7 @@ public class BlueprintManager : Singlton<BlueprintManager>
                 blueprintCache[eqType].Add(quType, 0);
             }
         }
-        int cacheCount = blueprintCache[eqType][quType];
-        blueprintCache[eqType][quType] = cacheCount + count;
+        blueprintCache[eqType][quType] += count;
 
         // Every change is persisted at once; callers never need a separate Save.
         Save();
@@ -128,8 +127,7 @@ public class BlueprintManager : Singlton<BlueprintManager>
         // happens.
         if (GetBlueprintCount(eqType, quType) >= count)
         {
-            int cacheCount = blueprintCache[eqType][quType];
-            blueprintCache[eqType][quType] = cacheCount - count;
+            blueprintCache[eqType][quType] -= count;
             Save();
             return true;
         }
