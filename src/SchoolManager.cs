@@ -793,8 +793,7 @@ public class SchoolManager : MonoSinglton<SchoolManager>
             missionList.Add(item);
             GameManager.Instance.Save();
 
-            int count1 = saveData.eachMissionInfo.Count;
-            SetContentSize(content, count1);
+            SetContentSize(content, saveData.eachMissionInfo.Count);
 
             // Renumbers every row to match eachMissionInfo by position. Rows and save entries must
             // stay in the same order.
