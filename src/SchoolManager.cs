@@ -797,11 +797,11 @@ public class SchoolManager : MonoSinglton<SchoolManager>
 
             // Renumbers every row to match eachMissionInfo by position. Rows and save entries must
             // stay in the same order.
-            for (int i1 = 0; i1 < content.childCount; i1++)
+            for (int row = 0; row < content.childCount; row++)
             {
-                UI_MissionItem ui_mission = content.GetChild(i1).GetComponent<UI_MissionItem>();
-                ui_mission.missionListIndex = i1;
-                ui_mission.missionIndex = saveData.eachMissionInfo[i1].missionIndex;
+                UI_MissionItem ui_mission = content.GetChild(row).GetComponent<UI_MissionItem>();
+                ui_mission.missionListIndex = row;
+                ui_mission.missionIndex = saveData.eachMissionInfo[row].missionIndex;
             }
 
         }
