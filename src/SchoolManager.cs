@@ -85,7 +85,7 @@ public class SchoolManager : MonoSinglton<SchoolManager>
 
             // State 0 is unrecruited, 1 is free and 2 is on a mission, matching the text set in
             // the switch below.
-            if (state == 0)
+            if (state == (int)DiscipleState.Disciple_Unrecruit)
             {
                 upgrade_txt.gameObject.SetActive(false);
                 recruitCount_txt.gameObject.SetActive(true);
@@ -164,17 +164,17 @@ public class SchoolManager : MonoSinglton<SchoolManager>
 
             switch (state)
             {
-                case 0:
+                case (int)DiscipleState.Disciple_Unrecruit:
 
                     recruitCount_txt.text = string.Format("X{0}", recruitExp);
 
                     break;
-                case 1:
+                case (int)DiscipleState.Disciple_Free:
                     upgrade_txt.text = string.Format("{0}/{1}", saveData.discipleSavaData[discipleIndex].exp, upgradeCount);
                     state_sign.sprite = Resources.Load<Sprite>("UI/Guild/UI_Guild_person_free");
                     state_txt.text = "空闲中";
                     break;
-                case 2:
+                case (int)DiscipleState.Disciple_Mission:
                     upgrade_txt.text = string.Format("{0}/{1}", saveData.discipleSavaData[discipleIndex].exp, upgradeCount);
                     state_txt.text = "任务中";
                     state_sign.sprite = Resources.Load<Sprite>("UI/Guild/UI_Guild_person_inMission");
@@ -814,7 +814,7 @@ public class SchoolManager : MonoSinglton<SchoolManager>
         foreach (DiscipleSavaData item in saveData.discipleSavaData)
         {
             // 1 is the free state, as in the switch in SetDiscipleData.
-            if (item.state == 1)
+            if (item.state == (int)DiscipleState.Disciple_Free)
             {
                 freeDisciple++;
             }
