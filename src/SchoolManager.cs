@@ -695,12 +695,10 @@ public class SchoolManager : MonoSinglton<SchoolManager>
             Transform head_icon_group = item.transform.Find("MissionPerson").transform;//任务人员头像
 
             string missionName = data.mission[missionIndex].missionName;
-            int missionPerson_count = 0;
+            int missionPerson_count = data.mission[missionIndex].missionPerson;
             int allFighting = 0;
             int recruitFighting = data.mission[missionIndex].needFighting;
             long time = data.mission[missionIndex].time;
-
-            missionPerson_count = data.mission[missionIndex].missionPerson;
 
             dispatch_btn.gameObject.SetActive(true);
             reduceTime_btn.gameObject.SetActive(false);
