@@ -84,12 +84,10 @@ public class BlueprintManager : Singlton<BlueprintManager>
         {
             if (!blueprintCache[eqType].ContainsKey(quType))
             {
-                Dictionary<QualityLevel, int> temp = new Dictionary<QualityLevel, int>();
                 blueprintCache[eqType].Add(quType, 0);
             }
         }
-        int cacheCount = blueprintCache[eqType][quType];
-        blueprintCache[eqType][quType] = cacheCount + count;
+        blueprintCache[eqType][quType] += count;
 
         // Every change is persisted at once; callers never need a separate Save.
         Save();
@@ -129,8 +127,7 @@ public class BlueprintManager : Singlton<BlueprintManager>
         // happens.
         if (GetBlueprintCount(eqType, quType) >= count)
         {
-            int cacheCount = blueprintCache[eqType][quType];
-            blueprintCache[eqType][quType] = cacheCount - count;
+            blueprintCache[eqType][quType] -= count;
             Save();
             return true;
         }

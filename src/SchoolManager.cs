@@ -85,7 +85,7 @@ public class SchoolManager : MonoSinglton<SchoolManager>
 
             // State 0 is unrecruited, 1 is free and 2 is on a mission, matching the text set in
             // the switch below.
-            if (state == 0)
+            if (state == (int)DiscipleState.Disciple_Unrecruit)
             {
                 upgrade_txt.gameObject.SetActive(false);
                 recruitCount_txt.gameObject.SetActive(true);
@@ -164,17 +164,17 @@ public class SchoolManager : MonoSinglton<SchoolManager>
 
             switch (state)
             {
-                case 0:
+                case (int)DiscipleState.Disciple_Unrecruit:
 
                     recruitCount_txt.text = string.Format("X{0}", recruitExp);
 
                     break;
-                case 1:
+                case (int)DiscipleState.Disciple_Free:
                     upgrade_txt.text = string.Format("{0}/{1}", saveData.discipleSavaData[discipleIndex].exp, upgradeCount);
                     state_sign.sprite = Resources.Load<Sprite>("UI/Guild/UI_Guild_person_free");
                     state_txt.text = "空闲中";
                     break;
-                case 2:
+                case (int)DiscipleState.Disciple_Mission:
                     upgrade_txt.text = string.Format("{0}/{1}", saveData.discipleSavaData[discipleIndex].exp, upgradeCount);
                     state_txt.text = "任务中";
                     state_sign.sprite = Resources.Load<Sprite>("UI/Guild/UI_Guild_person_inMission");
@@ -695,12 +695,10 @@ public class SchoolManager : MonoSinglton<SchoolManager>
             Transform head_icon_group = item.transform.Find("MissionPerson").transform;//任务人员头像
 
             string missionName = data.mission[missionIndex].missionName;
-            int missionPerson_count = 0;
+            int missionPerson_count = data.mission[missionIndex].missionPerson;
             int allFighting = 0;
             int recruitFighting = data.mission[missionIndex].needFighting;
             long time = data.mission[missionIndex].time;
-
-            missionPerson_count = data.mission[missionIndex].missionPerson;
 
             dispatch_btn.gameObject.SetActive(true);
             reduceTime_btn.gameObject.SetActive(false);
@@ -793,16 +791,15 @@ public class SchoolManager : MonoSinglton<SchoolManager>
             missionList.Add(item);
             GameManager.Instance.Save();
 
-            int count1 = saveData.eachMissionInfo.Count;
-            SetContentSize(content, count1);
+            SetContentSize(content, saveData.eachMissionInfo.Count);
 
             // Renumbers every row to match eachMissionInfo by position. Rows and save entries must
             // stay in the same order.
-            for (int i1 = 0; i1 < content.childCount; i1++)
+            for (int row = 0; row < content.childCount; row++)
             {
-                UI_MissionItem ui_mission = content.GetChild(i1).GetComponent<UI_MissionItem>();
-                ui_mission.missionListIndex = i1;
-                ui_mission.missionIndex = saveData.eachMissionInfo[i1].missionIndex;
+                UI_MissionItem ui_mission = content.GetChild(row).GetComponent<UI_MissionItem>();
+                ui_mission.missionListIndex = row;
+                ui_mission.missionIndex = saveData.eachMissionInfo[row].missionIndex;
             }
 
         }
@@ -815,7 +812,7 @@ public class SchoolManager : MonoSinglton<SchoolManager>
         foreach (DiscipleSavaData item in saveData.discipleSavaData)
         {
             // 1 is the free state, as in the switch in SetDiscipleData.
-            if (item.state == 1)
+            if (item.state == (int)DiscipleState.Disciple_Free)
             {
                 freeDisciple++;
             }
