@@ -1,4 +1,3 @@
-// Stands in for the game's missing ActiveRewardTable (Config/Table/ActiveRewardTable).
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-// Stands in for the game's missing AwardConfig asset class (Config/Reward, keyed by asset name).
 using System;
 using System.Collections.Generic;
 using System.Globalization;

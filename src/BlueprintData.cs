@@ -1,4 +1,3 @@
-// Stands in for the game's missing BlueprintData asset class (Config/Blueprint/BlueprintData).
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-// Stands in for the game's missing BlueprintQuality class (one blueprint per equipment type and quality).
 using System;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-// Stands in for the game's missing ChallengeAsset class (GameConfig.ChallengeAsset).
 using System;
 using System.Collections.Generic;
 using UnityEngine;

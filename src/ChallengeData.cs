@@ -1,4 +1,3 @@
-// Stands in for the game's missing ChallengeData class (one challenge map, built by GameConfigMgr).
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;

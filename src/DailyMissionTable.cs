@@ -1,4 +1,3 @@
-// Stands in for the game's missing DailyMissionTable (Config/Table/DailyMissionTable).
 using System;
 using System.Collections.Generic;
 
